@@ -71,9 +71,11 @@ public class BossLevelToss : MonoBehaviour
 		return itemMod != null && !itemMod.Flattened && itemMod.IsLastStage() && itemMod.IsEnabled() && itemMod.EndOfBelt();
 	}
 	
-	/// <summary>
-	/// Update is absent here, so nothing shown calls this input handling.
-	/// </summary>
+	void Update()
+	{
+		HandleInput();
+	}
+	
 	private void HandleInput()
 	{
  		if(Application.platform != RuntimePlatform.IPhonePlayer && Application.platform != RuntimePlatform.Android)

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Robofonics;
+using static Robofonics;
 
 public class EffectLaser : MonoBehaviour
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using Robofonics;
+using static Robofonics;
 
 public class ElectricPower : MonoBehaviour
 {

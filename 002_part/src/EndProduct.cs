@@ -1,5 +1,5 @@
 using UnityEngine;
-using Robofonics;
+using static Robofonics;
 
 /// <summary>
 /// A (Fail-safe) Endproduct script
@@ -14,5 +14,6 @@ public class EndProduct : MonoBehaviour
 	
 	void FinishHandler()
 	{
+		if (finishedMaterial != null) foreach (Renderer part in GetComponentsInChildren<Renderer>()) part.material = finishedMaterial;
 	}
 }

@@ -121,7 +121,7 @@ public class HUD : MonoBehaviour {
 		// Input and element updates are paused while loading, during level-done screens, the main
 		// menu or after completion.
 		if (Robofonics.isLoading 
-		    || (levelDoneMenu != null && levelDoneMenu.CurrentState != LevelDoneMenu.States.None)
+		    || (levelDoneMenu != null && levelDoneMenu.CurrentState != LevelDoneMenu.State.Hidden)
 		    || MainMenu.menuVisible
 		    || Robofonics.LevelCompletedCached) {
 			return;
@@ -180,7 +180,7 @@ public class HUD : MonoBehaviour {
 	
 	public void DrawGUI () {
 		if (Robofonics.isLoading 
-		    || (levelDoneMenu != null && levelDoneMenu.CurrentState != LevelDoneMenu.States.None)
+		    || (levelDoneMenu != null && levelDoneMenu.CurrentState != LevelDoneMenu.State.Hidden)
 		    || MainMenu.menuVisible
 		    || Robofonics.LevelCompletedCached) {
 			return;

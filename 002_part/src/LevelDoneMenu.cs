@@ -854,4 +854,10 @@ public class LevelDoneMenu : MonoBehaviour
 		Menu,
 		MoveBack
 	}
+
+	public enum MenuSide
+	{
+		Left,
+		Right
+	}
 }

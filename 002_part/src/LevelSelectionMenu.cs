@@ -303,14 +303,14 @@ public class LevelSelectionMenu : MonoBehaviour
 				pageList.Add(page);
 			}
 			
-			// A tile unlocks when the previous stored level number is in the started list, when it
+			// A tile unlocks when the previous stored level number is in the row's completed list, when it
 			// is the first tile, or when showAllLevels is set. Tile 3 checks stored level 23 (3 +
 			// 21 - 1).
-			unlocked = DataStorage.HasCommaListValue((menuRow == 0 ? DataTypes.LevelStarted : DataTypes.LevelStarted2), i + levelIndexOffset - 1) || 
+			unlocked = DataStorage.HasCommaListValue((menuRow == 0 ? DataTypes.LevelCompleted : DataTypes.LevelCompletedTap), i + levelIndexOffset - 1) || 
 				i + levelIndexOffset == levelIndexOffset
 				|| showAllLevels;
 			
-			skippedLevel = LevelSkip.HasSkippedLevel(i+ LevelSelectionMenu.levelIndexOffset, (menuRow == 0 ? DataTypes.SkippedLevels : DataTypes.SkippedLevels2));
+			skippedLevel = LevelSkip.HasSkippedLevel(i+ LevelSelectionMenu.levelIndexOffset, (menuRow == 0 ? DataTypes.LevelSkippedTap : DataTypes.LevelSkippedPuzzle));
 			
 			if(menuRow == 1)
 			{
@@ -828,7 +828,7 @@ public class LevelSelectionMenu : MonoBehaviour
 			// Saved so that returning reopens this row and page.
 			prevViewedRow = currentRow;
 			prevViewedPage = currentPage;
-			DataStorage.AddCommaListValue(DataTypes.LevelStarted, LoadingScreen.nextScreen);
+			DataStorage.AddCommaListValue(DataTypes.LevelStarted, totalLevel);
 			
 			LoadLevel(this.gameObject, totalLevel, true);
 		}

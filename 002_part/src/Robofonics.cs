@@ -265,8 +265,8 @@ public class Robofonics : MonoBehaviour {
 	}
 	
 	public static void RestoreAllVolume() {
-		if (SuppressVolume != null)
-			SuppressVolume(1);
+		if (RestoreVolume != null)
+			RestoreVolume(1);
 	}
     
 	void Awake() {
@@ -363,7 +363,7 @@ public class Robofonics : MonoBehaviour {
 		Speed = minimumSpeed;
 		sminimumSpeed = minimumSpeed;
 		smaximumSpeed = maximumSpeed;
-		newSpeed = Speed;
+		newSpeed = minimumSpeed;
 		receiveInput = true;
 
 		//roboMenu

@@ -1247,5 +1247,6 @@ public class Robot : MonoBehaviour
 	}
 	
 	public void ToggleMaterialColor() {
+		foreach (SkinnedMeshRenderer smr in GetComponentsInChildren<SkinnedMeshRenderer>()) smr.material.color = IsSleeping ? Color.gray : Color.white;
 	}
 }
