@@ -1,0 +1,29 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+/// <summary>
+/// Runs the start program (example/) as a player would: typed commands on standard input, the printed
+/// screen and log on standard output. Each run keeps its saved data in its own file.
+/// </summary>
+public sealed class Game
+{
+	public readonly string Prefs = Path.Combine(Path.GetTempPath(), "robofonics-test-" + Guid.NewGuid().ToString("N") + ".txt");
+
+	public string Run(string commands, params string[] options)
+	{
+		ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Example.dll"));
+		start.ArgumentList.Add("--prefs");
+		start.ArgumentList.Add(Prefs);
+		foreach (string option in options) start.ArgumentList.Add(option);
+		using (Process process = Process.Start(start))
+		{
+			process.StandardInput.Write(commands.Replace("; ", "\n") + "\n");
+			process.StandardInput.Close();
+			string output = process.StandardOutput.ReadToEnd();
+			process.WaitForExit();
+			return output;
+		}
+	}
+}
