@@ -65,7 +65,7 @@ public static class MenuScenes
 		{
 			Resources.Register(path, Texture(path.Substring(path.LastIndexOf('/') + 1)));
 		}
-		Texture2D credits = new Texture2D(960, 1600);
+		Texture2D credits = new Texture2D(960, 640);
 		credits.name = "text_credits";
 		Resources.Register("Textures/text_credits", credits);
 	}
@@ -206,7 +206,6 @@ public static class MenuScenes
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
-		camera.AddComponent<AudioListener>();
 		return camera;
 	}
 

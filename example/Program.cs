@@ -10,14 +10,14 @@ using UnityEngine;
 /// </summary>
 public static class Program
 {
-	private const string usage = "usage: Example [--platform desktop|android|iphone] [--device MODEL] [--slide open|closed] [--screen WIDTHxHEIGHT] [--prefs FILE]";
+	private const string usage = "usage: Example [--platform desktop|android|iphone] [--device MODEL] [--slide open|closed] [--screen WIDTHxHEIGHT] [--prefs FILE] [--scene INDEX]";
 	private const int dragFrames = 10;
 	private static bool touchScreen;
 
 	public static int Main(string[] args)
 	{
 		string prefs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".robofonics", "playerprefs.txt");
-		int width = 960, height = 640;
+		int width = 960, height = 640, scene = 0;
 		for (int i = 0; i < args.Length; i += 2)
 		{
 			string value = i + 1 < args.Length ? args[i + 1] : null;
@@ -25,8 +25,8 @@ public static class Program
 			switch (args[i])
 			{
 			case "--platform":
-				touchScreen = value != "desktop";
 				Application.platform = value == "android" ? RuntimePlatform.Android : value == "iphone" ? RuntimePlatform.IPhonePlayer : RuntimePlatform.WindowsPlayer;
+				touchScreen = Application.platform != RuntimePlatform.WindowsPlayer;
 				break;
 			case "--device": SystemInfo.deviceModel = value; break;
 			case "--slide":
@@ -41,6 +41,7 @@ public static class Program
 				height = int.Parse(size[1], CultureInfo.InvariantCulture);
 				break;
 			case "--prefs": prefs = value; break;
+			case "--scene": scene = int.Parse(value, CultureInfo.InvariantCulture); break;
 			default: Console.Error.WriteLine(usage); return 2;
 			}
 		}
@@ -51,8 +52,18 @@ public static class Program
 		MenuScenes.RegisterResources();
 		Prefabs.RegisterAll();
 		MenuScenes.RegisterScenes();
-		Application.LoadLevel(0);
-		Step();
+		if (scene == 0)
+		{
+			Application.LoadLevel(0);
+		}
+		else
+		{
+			// Another scene starts through the loading screen, the way the game loads its scenes.
+			LoadingScreen.nextScreen = scene;
+			Application.LoadLevel("LoadingScreen");
+		}
+		// The scene loads at the end of the first frame and draws on the second.
+		Wait(2);
 
 		string line;
 		while ((line = Console.In.ReadLine()) != null)
@@ -63,8 +74,12 @@ public static class Program
 			string rest = line.Substring(words[0].Length).Trim();
 			switch (words[0])
 			{
-			case "wait": Wait(int.Parse(rest, CultureInfo.InvariantCulture)); break;
-			case "sec": Wait((int)Math.Round(float.Parse(rest, CultureInfo.InvariantCulture) * 30)); break;
+			case "wait":
+			case "sec":
+				float amount;
+				if (!float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out amount)) Console.WriteLine("? " + line);
+				else Wait((int)Math.Round(words[0] == "sec" ? amount * 30 : amount));
+				break;
 			case "click": Drag(Find(rest, true), null); break;
 			case "tap": Drag(Find(rest, false), null); break;
 			case "drag":
@@ -82,8 +97,19 @@ public static class Program
 		return 0;
 	}
 
+	private static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+
+	/// <summary>
+	/// One frame. On a phone the game times its frames with the TimePlugin's real clock, so the frames
+	/// are paced at 1/30 s of real time there.
+	/// </summary>
 	private static void Step()
 	{
+		if (touchScreen)
+		{
+			int ahead = (int)(Engine.frameCount * Engine.FrameTime * 1000 - clock.ElapsedMilliseconds);
+			if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+		}
 		Engine.Step();
 		if (Engine.quit) Environment.Exit(0);
 	}

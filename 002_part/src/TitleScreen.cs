@@ -100,9 +100,14 @@ public class TitleScreen : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Records the licence as accepted; the title screen asks on Android until it is.
+	/// Has the player confirm the licence again: the title screen asks on Android until it is accepted.
 	/// </summary>
 	public static void ConfirmEula()
+	{
+		DataStorage.AddInt("eulaAccepted", 0);
+	}
+
+	private static void AcceptEula()
 	{
 		DataStorage.AddInt("eulaAccepted", 1);
 	}
@@ -197,7 +202,7 @@ public class TitleScreen : MonoBehaviour
 		}
 		if (GUI.Button(acceptRect, "Accept", skin.GetStyle("ConfirmButton")))
 		{
-			ConfirmEula();
+			AcceptEula();
 		}
 
 		Vector2 size = skin.GetStyle("label").CalcSize(new GUIContent(eulaMessage));
@@ -235,7 +240,7 @@ public class TitleScreen : MonoBehaviour
 			}
 			if (select && acceptButtonSelected)
 			{
-				ConfirmEula();
+				AcceptEula();
 			}
 			else if (select)
 			{
