@@ -378,7 +378,7 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					bool engine = f.DeclaringType.Namespace == "UnityEngine";
-					if (f.IsInitOnly || f.IsNotSerialized) continue;
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (serializedOnly && !engine && !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
 					if (!engine && !Serializable(f.FieldType)) continue;
 					f.SetValue(dst, CopyValue(f.GetValue(src), map, engine));
@@ -391,7 +391,7 @@ namespace UnityEngine
 			if (t.IsArray) return Serializable(t.GetElementType());
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
 			return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
-				|| (t.IsValueType && t.Namespace == "UnityEngine") || (t.IsSerializable && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t) && t.IsClass && t.Namespace == null);
+				|| (t.IsValueType && t.Namespace == "UnityEngine") || (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t) && t.IsClass && t.Namespace == null);
 		}
 
 		static object CopyValue(object v, Func<object, object> map, bool engine)
