@@ -31,6 +31,9 @@ public static class LevelScenes
 		bool specialItems = !turris && !throwing && i >= 6;
 		string song = SceneName(i).Substring(SceneName(i).IndexOf('_') + 1);
 
+		// The tutorial's hints stand first in the scene, so they see a release before the level's own
+		// input handling puts the dragged robot in its slot (Unity leaves the Update order open).
+		GameObject hudObject = tutorial ? new GameObject("HUD") : null;
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0, 1.5f, -10);
@@ -42,6 +45,8 @@ public static class LevelScenes
 		Prefabs.Box(menuArea, new Vector3(14, 1.6f, 0.4f), false);
 		Robofonics robofonics = camera.AddComponent<Robofonics>();
 		robofonics.tutorialLevel = tutorial;
+		// The camera pans up to 1.5 left of the end product when the level is done.
+		robofonics.sceneLimits = new Rect(-8, -2, 17.5f, 6);
 		camera.AddComponent<RoboMenu>().menuCollider = menuArea.collider;
 		NewRobot newRobot = camera.AddComponent<NewRobot>();
 		newRobot.textTexture = Prefabs.Texture("newRobotText");
@@ -139,7 +144,7 @@ public static class LevelScenes
 		}
 		if (turris) Turris(product.transform);
 		if (throwing) ThrowingTurris();
-		if (tutorial) Tutorial(camera, robots, slots);
+		if (tutorial) Tutorial(hudObject, camera, robots, slots);
 	}
 
 	/// <summary>A slot at place x behind the belt: a trigger the size of a robot (on layer 10, which the robot pick ray skips).</summary>
@@ -302,7 +307,7 @@ public static class LevelScenes
 	/// The tutorial: the helper robot that plays each robot's winning pattern when touched, and the
 	/// hints that point from the first menu robot to its slot and then ask for the taps.
 	/// </summary>
-	private static void Tutorial(GameObject camera, List<Robot> robots, Transform[] slots)
+	private static void Tutorial(GameObject hudObject, GameObject camera, List<Robot> robots, Transform[] slots)
 	{
 		GameObject helperBot = Prefabs.Body("HelperBot", new Vector3(-4, 3, robotDepth), Color.blue);
 		Prefabs.Box(helperBot, new Vector3(0.6f, 0.6f, 0.5f), false);
@@ -313,7 +318,6 @@ public static class LevelScenes
 		Camera view = camera.camera;
 		Vector3 from = view.WorldToScreenPoint(robots[0].transform.position);
 		Vector3 to = view.WorldToScreenPoint(robots[0].winningConditions[0].slot.position);
-		GameObject hudObject = new GameObject("HUD");
 		HUD hud = hudObject.AddComponent<HUD>();
 		GameObject first = new GameObject("TutorialHint1");
 		first.transform.parent = hudObject.transform;
