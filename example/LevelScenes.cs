@@ -13,7 +13,10 @@ public static class LevelScenes
 	private static readonly int[] turrisTiles = { 11, 24, 39 };
 	private static readonly int[] throwingTiles = { 18, 29, 34 };
 	private static readonly string[] robotNames = { "Afrobot", "Babybot", "Ballbot" };
-	/// <summary>Per robot: its winning slot (Slot1..Slot3 from left to right); Afrobot and Ballbot fear each other.</summary>
+	/// <summary>
+	/// Per robot: its winning slot (Slot1..Slot3 from left to right); Afrobot and Ballbot fear each other,
+	/// and on level 3 (tile 2) the Babybot is afraid alone without the Afrobot beside it.
+	/// </summary>
 	private static readonly int[] winningSlots = { 2, 1, 0 };
 	private static readonly string[][] moodPatterns = { new[] { "o-", "oo" }, new[] { "-o", "o-" }, new[] { "oo", "o-" } };
 	private const float robotDepth = 0.75f, robotHeight = 1.2f, menuY = -2.3f;
@@ -31,6 +34,9 @@ public static class LevelScenes
 		bool specialItems = !turris && !throwing && i >= 6;
 		string song = SceneName(i).Substring(SceneName(i).IndexOf('_') + 1);
 
+		// The tutorial hints update before the camera's drag handling, so the release that drops the
+		// robot into its slot closes the pointing hint without also skipping the next one.
+		GameObject hudObject = tutorial ? new GameObject("HUD") : null;
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0, 1.5f, -10);
@@ -93,6 +99,7 @@ public static class LevelScenes
 		}
 		robots[0].incompatibleRobots.Add(RobotTypes.Ballbot);
 		robots[2].incompatibleRobots.Add(RobotTypes.Afrobot);
+		if (i == 2) robots[1].dependentRobots.Add(RobotTypes.Afrobot);
 		if (!tutorial)
 		{
 			Robot backup = MakeRobot(robotNames[0] + "Backup", 0, new Vector3(-6, menuY, robotDepth), slots[winningSlots[0]], turris, song);
@@ -139,7 +146,7 @@ public static class LevelScenes
 		}
 		if (turris) Turris(product.transform);
 		if (throwing) ThrowingTurris();
-		if (tutorial) Tutorial(camera, robots, slots);
+		if (tutorial) Tutorial(hudObject, camera, robots, slots);
 	}
 
 	/// <summary>A slot at place x behind the belt: a trigger the size of a robot (on layer 10, which the robot pick ray skips).</summary>
@@ -302,7 +309,7 @@ public static class LevelScenes
 	/// The tutorial: the helper robot that plays each robot's winning pattern when touched, and the
 	/// hints that point from the first menu robot to its slot and then ask for the taps.
 	/// </summary>
-	private static void Tutorial(GameObject camera, List<Robot> robots, Transform[] slots)
+	private static void Tutorial(GameObject hudObject, GameObject camera, List<Robot> robots, Transform[] slots)
 	{
 		GameObject helperBot = Prefabs.Body("HelperBot", new Vector3(-4, 3, robotDepth), Color.blue);
 		Prefabs.Box(helperBot, new Vector3(0.6f, 0.6f, 0.5f), false);
@@ -313,7 +320,6 @@ public static class LevelScenes
 		Camera view = camera.camera;
 		Vector3 from = view.WorldToScreenPoint(robots[0].transform.position);
 		Vector3 to = view.WorldToScreenPoint(robots[0].winningConditions[0].slot.position);
-		GameObject hudObject = new GameObject("HUD");
 		HUD hud = hudObject.AddComponent<HUD>();
 		GameObject first = new GameObject("TutorialHint1");
 		first.transform.parent = hudObject.transform;

@@ -124,7 +124,7 @@ public static class MenuScenes
 
 	/// <summary>
 	/// Cut scene k: a background, a picture that shows after a moment and zooms, a text in a speech
-	/// bubble; the elements draw in the order of their names.
+	/// bubble that show together; the elements draw in the order of their names.
 	/// </summary>
 	private static void CutSceneScene(int k)
 	{
@@ -144,6 +144,7 @@ public static class MenuScenes
 		CutSceneImage bubble = Image("3_bubble", "speechBubble", 0, 0, new Vector2(256, 256));
 		bubble.drawAsChildOnly = true;
 		bubble.flipHorizontal = k % 2 == 1;
+		bubble.gameObject.AddComponent<CutSceneShowHide>().showTime = 1;
 		CutSceneText text = Text("4_text", "Part " + (k + 1) + " of the story", 330, 440);
 		text.childElement = bubble;
 		text.gameObject.AddComponent<CutSceneShowHide>().showTime = 1;
