@@ -13,7 +13,10 @@ public static class LevelScenes
 	private static readonly int[] turrisTiles = { 11, 24, 39 };
 	private static readonly int[] throwingTiles = { 18, 29, 34 };
 	private static readonly string[] robotNames = { "Afrobot", "Babybot", "Ballbot" };
-	/// <summary>Per robot: its winning slot (Slot1..Slot3 from left to right); Afrobot and Ballbot fear each other.</summary>
+	/// <summary>
+	/// Per robot: its winning slot (Slot1..Slot3 from left to right); Afrobot and Ballbot fear each other,
+	/// and on level 3 (tile 2) the Babybot is afraid alone without the Afrobot beside it.
+	/// </summary>
 	private static readonly int[] winningSlots = { 2, 1, 0 };
 	private static readonly string[][] moodPatterns = { new[] { "o-", "oo" }, new[] { "-o", "o-" }, new[] { "oo", "o-" } };
 	private const float robotDepth = 0.75f, robotHeight = 1.2f, menuY = -2.3f;
@@ -98,6 +101,7 @@ public static class LevelScenes
 		}
 		robots[0].incompatibleRobots.Add(RobotTypes.Ballbot);
 		robots[2].incompatibleRobots.Add(RobotTypes.Afrobot);
+		if (i == 2) robots[1].dependentRobots.Add(RobotTypes.Afrobot);
 		if (!tutorial)
 		{
 			Robot backup = MakeRobot(robotNames[0] + "Backup", 0, new Vector3(-6, menuY, robotDepth), slots[winningSlots[0]], turris, song);
