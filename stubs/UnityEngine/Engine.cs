@@ -69,7 +69,8 @@ namespace UnityEngine
 			foreach (Component c in Live())
 				if (c is MonoBehaviour && !c.started && ((Behaviour)c).enabled) { c.started = true; Call(c, "Start"); }
 			Physics.Simulate(Time.deltaTime);
-			foreach (Component c in Live()) if (c is MonoBehaviour && ((Behaviour)c).enabled && c.started) Call(c, "Update");
+			// As Unity does, a behaviour enabled during this Update pass gets its first Update next frame.
+			foreach (Component c in Live().FindAll(c => c is MonoBehaviour && ((Behaviour)c).enabled)) if (((Behaviour)c).enabled && c.started) Call(c, "Update");
 			RunInvokes();
 			RunCoroutines();
 			foreach (Component c in Live()) if (!(c is MonoBehaviour) && c.IsEnabled) c.Tick(Time.deltaTime, FrameTime);
