@@ -142,13 +142,16 @@ public static class LevelScenes
 		if (tutorial) Tutorial(camera, robots, slots);
 	}
 
-	/// <summary>A slot at place x behind the belt: a trigger the size of a robot (on layer 10, which the robot pick ray skips).</summary>
+	/// <summary>
+	/// A slot at place x behind the belt: a trigger a robot wide (on layer 10, which the robot pick ray skips), reaching
+	/// down to y 0, where the Xperia keypad carries a robot along the slots.
+	/// </summary>
 	private static GameObject Slot(string name, float x)
 	{
 		Vector3 position = new Vector3(x, robotHeight, robotDepth);
 		GameObject go = Prefabs.Body(name, position, new Color(0.5f, 0.5f, 0.5f));
 		go.layer = 10;
-		Prefabs.Box(go, new Vector3(0.6f, 1, 1), true);
+		Prefabs.Box(go, new Vector3(0.6f, 2.4f, 1), true).center = new Vector3(0, -0.6f, 0);
 		go.AddComponent<AudioSource>().playOnAwake = false;
 		GameObject bot = new GameObject(name + "BotPlaceholder");
 		bot.transform.position = position;

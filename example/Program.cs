@@ -89,6 +89,8 @@ public static class Program
 				else if (words.Length != 3) Console.WriteLine("? " + line);
 				break;
 			case "key": Key(rest); break;
+			case "hold":
+			case "release": Hold(rest, words[0] == "hold"); break;
 			case "print": Print(); break;
 			case "quit": return 0;
 			default: Console.WriteLine("? " + line); break;
@@ -126,6 +128,15 @@ public static class Program
 		Engine.SetKey(key, true);
 		Step();
 		Engine.SetKey(key, false);
+		Step();
+	}
+
+	/// <summary>Presses a key and keeps it held (hold), or lets it go (release); either takes a frame.</summary>
+	private static void Hold(string name, bool held)
+	{
+		KeyCode key;
+		if (!Enum.TryParse(name, true, out key)) { Console.WriteLine("? no key " + name); return; }
+		Engine.SetKey(key, held);
 		Step();
 	}
 
