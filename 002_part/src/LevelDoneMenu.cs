@@ -95,7 +95,7 @@ public class LevelDoneMenu : MonoBehaviour
 		// sequence and jumps straight to the menu.
 		if (this.currentState == LevelDoneMenu.State.MoveStart || this.currentState == LevelDoneMenu.State.MoveEnd || this.currentState == LevelDoneMenu.State.WaitMenu || this.currentState == LevelDoneMenu.State.MoveBroken)
 		{
-			if (Input.touchCount > 0 || Input.GetMouseButton(0) || (TitleScreen.isSonyXperia && TitleScreen.isSlideOpen() && Input.GetKeyUp("joystick button 0")))
+			if (Input.touchCount > 0 || Input.GetMouseButton(0) || (TitleScreen.isSonyXperia && TitleScreen.isSlideOpen() && Input.GetKey("joystick button 0")))
 			{
 				this.touchTime += Time.deltaTime;
 			}
