@@ -76,7 +76,8 @@ public static class Prefabs
 		itemHitEffect = Effect("ItemHitEffect", ParticleEffectType.ItemHitProper);
 		itemBrokenEffect = Effect("ItemBrokenEffect", ParticleEffectType.ItemBroken);
 		splash = Effect("Splash", ParticleEffectType.ItemBroken);
-		electricItem = Engine.MakePrefab(() => BeltItem("ElectricItem", Vector3.zero)).transform;
+		// The electric item rides on a belt item; its larger box takes the touches at that place.
+		electricItem = Engine.MakePrefab(() => { GameObject item = BeltItem("ElectricItem", Vector3.zero); item.GetComponent<BoxCollider>().size = Vector3.one * 1.5f; return item; }).transform;
 		roboPowerItem = Engine.MakePrefab(() => BeltItem("RoboPowerItem", Vector3.zero)).transform;
 		electricPowerItem = Engine.MakePrefab(() =>
 		{

@@ -90,6 +90,7 @@ public static class Program
 				break;
 			case "key": Key(rest); break;
 			case "print": Print(); break;
+			case "look": Look(rest); break;
 			case "quit": return 0;
 			default: Console.WriteLine("? " + line); break;
 			}
@@ -222,6 +223,20 @@ public static class Program
 			}
 		}
 		return null;
+	}
+
+	/// <summary>Prints each active scene object of the name: where it is, its size, material and colour, a light's intensity.</summary>
+	private static void Look(string name)
+	{
+		foreach (GameObject go in (GameObject[])UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
+		{
+			if (go.name != name) continue;
+			Renderer renderer = go.renderer;
+			Material material = renderer == null ? null : renderer.sharedMaterial;
+			Console.WriteLine("look " + name + " at " + go.transform.position + " scale " + go.transform.localScale
+				+ (material == null ? "" : " material " + material.name + " colour " + material.color)
+				+ (go.light == null ? "" : " intensity " + go.light.intensity.ToString("0.##", CultureInfo.InvariantCulture)));
+		}
 	}
 
 	private static void Print()

@@ -644,13 +644,13 @@ public class Robofonics : MonoBehaviour {
 					} else if (dragEnabled && !roboMenuDragged) {
 						this.SceneDrag(Input.GetAxis("Mouse X")*20);
 					}
-					ContinuousTouch(0,new Vector2(Input.mousePosition.x, Input.mousePosition.y),false);
+					ContinuousTouch(0,new Vector2(Input.mousePosition.x, Input.mousePosition.y),true);
 				}
 				else if (Input.GetMouseButtonUp(0))
 				{
 					roboMenuDragged = false;
 					EndBotDrag(0);
-					ContinuousTouch(0,new Vector2(Input.mousePosition.x, Input.mousePosition.y),true);
+					ContinuousTouch(0,new Vector2(Input.mousePosition.x, Input.mousePosition.y),false);
 				}
 				else if(Input.GetKeyDown(KeyCode.Space) && Robot.lastTouched != null)
 				{
