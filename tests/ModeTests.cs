@@ -47,9 +47,13 @@ public class ModeTests
 	{
 		Game game = new Game();
 		string output = game.Run("click play; sec 3; click changeGameModeIcon; sec 2; print; " + titleToTile1.Substring("click play; sec 3; ".Length)
-			+ placeAll + "look SleepingZ(Clone); " + Repeat("tap Afrobot; wait 6; tap Babybot; wait 6; tap Ballbot; wait 6; ", 40) + "sec 10; print; look SuccessNote(Clone)");
+			+ placeAll + "look SleepingZ(Clone); look AfrobotSkin; " + Repeat("tap Afrobot; wait 6; tap Babybot; wait 6; tap Ballbot; wait 6; ", 40) + "sec 10; print; look SuccessNote(Clone); look AfrobotSkin");
 		Assert.Contains("Texture levels2Logo", output);
-		Assert.Contains("look SleepingZ(Clone)", output);
+		// Placed robots fall asleep: grey, with Zs over them; awake they are white again.
+		Assert.Contains("scale (0.6, 0.6, 0.6) material SleepingZ", output);
+		MatchCollection skins = Regex.Matches(output, "look AfrobotSkin .*");
+		Assert.Contains("colour RGBA(0.500, 0.500, 0.500", skins[0].Value);
+		Assert.Contains("colour RGBA(1.000, 1.000, 1.000", skins[1].Value);
 		Assert.Equal(3, Regex.Matches(output, "look SuccessNote\\(Clone\\)").Count);
 		Assert.Contains("seconds spent.", output);
 		string prefs = File.ReadAllText(game.Prefs);

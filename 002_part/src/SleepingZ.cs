@@ -29,9 +29,8 @@ public class SleepingZ : MonoBehaviour {
 	}
 	
 	private void LateUpdate() {
-		// This shrinks the scale by 40% every frame, compounding, so the Z fades to nothing within
-		// a few frames.
-		transform.localScale = transform.localScale*0.6f;
+		// Holds the Z at 60% of its size every frame, so a pooled Z comes back at the same size.
+		transform.localScale = Vector3.one*0.6f;
 	}
 	
 	private void RemoveHandler() {
