@@ -97,6 +97,8 @@ public static class LevelScenes
 		{
 			Robot backup = MakeRobot(robotNames[0] + "Backup", 0, new Vector3(-6, menuY, robotDepth), slots[winningSlots[0]], turris, song);
 			backup.backup = true;
+			// The same drum sound asset as the robot it backs up: Robot pairs them by it.
+			backup.percussion = robots[0].percussion;
 		}
 
 		GameObject audio = new GameObject("BackgroundAudio");
@@ -269,6 +271,10 @@ public static class LevelScenes
 		turris.health = 150;
 		turris.testPercussion = Prefabs.Clip("turrisDrum", 0.5f);
 		turris.energyBallPrefab = Prefabs.energyBall;
+		// The floor the turris walks on behind the belt, where a tossed turris lands.
+		GameObject floor = new GameObject("Floor");
+		floor.transform.position = new Vector3(0, -0.4f, 3);
+		Prefabs.Box(floor, new Vector3(60, 1, 3), false);
 
 		GameObject built = Prefabs.Body("ProductTurris", new Vector3(12.5f, 1.5f, 2), Color.red);
 		built.transform.parent = product;

@@ -178,9 +178,10 @@ public class BossLevel : MonoBehaviour
 						// ItemPosition starts at the original's position, so the first drag step's
 						// velocity measures from there.
 						selected[fingerId] = new Selection { Item = clone, FingerPosition = position, ItemPosition = go.transform.position, Velocity = Vector2.zero };
-						// Picking the item up unlocks speed changes again after Update halted the
-						// belt.
+						// Picking the item up sets the belt that Update halted going again at its
+						// starting speed and unlocks speed changes.
 						Robot.allowChangeSpeed = true;
+						Robofonics.Speed = Robofonics.MinimumSpeed;
 
 						if(Robofonics.robotList.Count > 0)
 							Robofonics.robotList[0].SendMessage("CheckVictoryHandler");

@@ -189,6 +189,28 @@ namespace UnityEngine
 				go.transform.position += rb.velocity * dt;
 			}
 			List<Collider> all = Colliders();
+			// A moving body does not pass into a static collider (one without a rigid body): it is put back out
+			// along the axis of least overlap and stops there (lands), as a body with friction would in Unity.
+			foreach (Collider a in all)
+			{
+				Rigidbody ra = a.attachedRigidbody;
+				if (ra == null || ra.isKinematic || a.isTrigger) continue;
+				foreach (Collider b in all)
+				{
+					if (b.isTrigger || b.attachedRigidbody != null || !a.bounds.Intersects(b.bounds)) continue;
+					Bounds p = a.bounds, q = b.bounds;
+					int axis = 0; float push = float.MaxValue;
+					for (int i = 0; i < 3; i++)
+					{
+						float d = p.center[i] < q.center[i] ? q.min[i] - p.max[i] : q.max[i] - p.min[i];
+						if (Mathf.Abs(d) < Mathf.Abs(push)) { push = d; axis = i; }
+					}
+					Vector3 move = Vector3.zero;
+					move[axis] = push;
+					ra.transform.position += move;
+					if (ra.velocity[axis] * push < 0) ra.velocity = Vector3.zero;
+				}
+			}
 			HashSet<long> now = new HashSet<long>();
 			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++)
