@@ -63,7 +63,7 @@ public static class MenuScenes
 		Resources.Register("Fonts/CCWildWordsLowerRegularBig", Font("CCWildWordsLowerRegularBig"));
 		foreach (string path in new string[] { "Textures/black", "Textures/buttons/play", "Textures/clear_saved_data", "Textures/star_full", "Textures/star_empty" })
 		{
-			Resources.Register(path, Texture(path.Substring(path.LastIndexOf('/') + 1)));
+			Resources.Register(path, Prefabs.Texture(path.Substring(path.LastIndexOf('/') + 1)));
 		}
 		Texture2D credits = new Texture2D(960, 640);
 		credits.name = "text_credits";
@@ -73,30 +73,30 @@ public static class MenuScenes
 	private static void Title()
 	{
 		TitleScreen title = MainCamera().AddComponent<TitleScreen>();
-		title.background = Texture("titleBackground");
-		title.settingsIcon = Texture("settingsIcon");
-		title.creditsIcon = Texture("creditsIcon");
+		title.background = Prefabs.Texture("titleBackground");
+		title.settingsIcon = Prefabs.Texture("settingsIcon");
+		title.creditsIcon = Prefabs.Texture("creditsIcon");
 	}
 
 	private static void LevelSelection()
 	{
 		LevelSelectionMenu menu = MainCamera().AddComponent<LevelSelectionMenu>();
-		menu.background = Texture("levelSelectionBackground");
-		menu.padlockTexture = Texture("padlockTexture");
-		menu.changeGameModeIcon = Texture("changeGameModeIcon");
-		menu.defaultLevels1Icon = Texture("defaultLevels1Icon");
-		menu.defaultLevels2Icon = Texture("defaultLevels2Icon");
-		menu.levels1Logo = Texture("levels1Logo");
-		menu.levels2Logo = Texture("levels2Logo");
-		menu.bossTextureLevels1 = Texture("bossTextureLevels1");
-		menu.bossTextureLevels2 = Texture("bossTextureLevels2");
-		menu.skippedLevels1Icon = Texture("skippedLevels1Icon");
-		menu.skippedLevels2Icon = Texture("skippedLevels2Icon");
-		menu.skippedBossTextureLevels1 = Texture("skippedBossTextureLevels1");
-		menu.skippedBossTextureLevels2 = Texture("skippedBossTextureLevels2");
-		menu.buyNowIcon = Texture("buyNowIcon");
-		menu.toMainMenuIcon = Texture("toMainMenuIcon");
-		menu.menuMoveSound = Clip("menuMoveSound", 0.5f);
+		menu.background = Prefabs.Texture("levelSelectionBackground");
+		menu.padlockTexture = Prefabs.Texture("padlockTexture");
+		menu.changeGameModeIcon = Prefabs.Texture("changeGameModeIcon");
+		menu.defaultLevels1Icon = Prefabs.Texture("defaultLevels1Icon");
+		menu.defaultLevels2Icon = Prefabs.Texture("defaultLevels2Icon");
+		menu.levels1Logo = Prefabs.Texture("levels1Logo");
+		menu.levels2Logo = Prefabs.Texture("levels2Logo");
+		menu.bossTextureLevels1 = Prefabs.Texture("bossTextureLevels1");
+		menu.bossTextureLevels2 = Prefabs.Texture("bossTextureLevels2");
+		menu.skippedLevels1Icon = Prefabs.Texture("skippedLevels1Icon");
+		menu.skippedLevels2Icon = Prefabs.Texture("skippedLevels2Icon");
+		menu.skippedBossTextureLevels1 = Prefabs.Texture("skippedBossTextureLevels1");
+		menu.skippedBossTextureLevels2 = Prefabs.Texture("skippedBossTextureLevels2");
+		menu.buyNowIcon = Prefabs.Texture("buyNowIcon");
+		menu.toMainMenuIcon = Prefabs.Texture("toMainMenuIcon");
+		menu.menuMoveSound = Prefabs.Clip("menuMoveSound", 0.5f);
 		// The stars stay empty here: Start then loads them from Resources and uses the padlock as lock.
 		menu.lockColor = new Color(1, 1, 1, 0.8f);
 		menu.disabledColor = Color.gray;
@@ -106,20 +106,20 @@ public static class MenuScenes
 	{
 		MainCamera();
 		LoadingScreen loading = new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
-		loading.background = Texture("loadingBackground");
-		loading.loadingTextTex = Texture("loadingTextTex");
+		loading.background = Prefabs.Texture("loadingBackground");
+		loading.loadingTextTex = Prefabs.Texture("loadingTextTex");
 		loading.loadingTextFont = Font("loadingTextFont");
 		loading.loadingTexts = new List<string>(hints);
 	}
 
 	private static void Settings()
 	{
-		MainCamera().AddComponent<SettingsScreen>().background = Texture("settingsBackground");
+		MainCamera().AddComponent<SettingsScreen>().background = Prefabs.Texture("settingsBackground");
 	}
 
 	private static void Credits()
 	{
-		MainCamera().AddComponent<CreditsScreen>().background = Texture("creditsBackground");
+		MainCamera().AddComponent<CreditsScreen>().background = Prefabs.Texture("creditsBackground");
 	}
 
 	/// <summary>
@@ -172,7 +172,7 @@ public static class MenuScenes
 		if (Robofonics.lite)
 		{
 			CutSceneButton buy = new GameObject("3_buy_now").AddComponent<CutSceneButton>();
-			buy.buyNowIcon = Texture("buyNowIcon");
+			buy.buyNowIcon = Prefabs.Texture("buyNowIcon");
 			buy.gameObject.AddComponent<CutSceneShowHide>().showTime = 4;
 		}
 	}
@@ -190,7 +190,7 @@ public static class MenuScenes
 		GameObject singer = new GameObject("_RobotoSing");
 		singer.transform.parent = song.transform;
 		AudioSource voice = singer.AddComponent<AudioSource>();
-		voice.clip = Clip("endSong", 30);
+		voice.clip = Prefabs.Clip("endSong", 30);
 		voice.loop = true;
 		GameObject songCamera = new GameObject("CutSceneCamera");
 		songCamera.transform.parent = song.transform;
@@ -216,7 +216,7 @@ public static class MenuScenes
 		GameObject element = new GameObject(name);
 		element.transform.position = new Vector3(x, y, 0);
 		CutSceneImage image = element.AddComponent<CutSceneImage>();
-		image.image = Texture(texture);
+		image.image = Prefabs.Texture(texture);
 		image.dimensions = dimensions;
 		return image;
 	}
@@ -250,16 +250,9 @@ public static class MenuScenes
 			styles[i] = new GUIStyle();
 			styles[i].name = skinStyles[i];
 		}
-		styles[1].normal.background = Texture("confirmBackground");
+		styles[1].normal.background = Prefabs.Texture("confirmBackground");
 		skin.customStyles = styles;
 		return skin;
-	}
-
-	private static Texture2D Texture(string name)
-	{
-		Texture2D texture = new Texture2D(256, 256);
-		texture.name = name;
-		return texture;
 	}
 
 	private static Font Font(string name)
@@ -267,13 +260,5 @@ public static class MenuScenes
 		Font font = new Font();
 		font.name = name;
 		return font;
-	}
-
-	private static AudioClip Clip(string name, float length)
-	{
-		AudioClip clip = new AudioClip();
-		clip.name = name;
-		clip.length = length;
-		return clip;
 	}
 }
