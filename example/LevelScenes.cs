@@ -102,7 +102,8 @@ public static class LevelScenes
 		robots[0].incompatibleRobots.Add(RobotTypes.Ballbot);
 		robots[2].incompatibleRobots.Add(RobotTypes.Afrobot);
 		if (i == 2) robots[1].dependentRobots.Add(RobotTypes.Afrobot);
-		if (!tutorial)
+		// A hidden backup robot stands by on the turris levels, where robots are shot to pieces.
+		if (turris)
 		{
 			Robot backup = MakeRobot(robotNames[0] + "Backup", 0, new Vector3(-6, menuY, robotDepth), slots[winningSlots[0]], turris, song);
 			backup.backup = true;

@@ -76,10 +76,13 @@ public class ModeTests
 	[Fact]
 	public void TouchedElectricItemElectrifiesARobotThatWinsInListenModeAndBreaksElsewhere()
 	{
-		// Listen row, tile 8: after enough proper hits an electric item shows at the last tapped robot's slot.
+		// Listen row, tile 8: after enough proper hits an electric item shows at the last tapped robot's slot. Taps on
+		// the step between its beats ("o-", "-o") are good hits that never reach the robot's goal, so after the 30th
+		// each may spawn the item; then the rest play on to the goal.
 		Game listen = Unlocked();
-		string output = listen.Run("click play; sec 3; click 8; sec 5; " + placeAll
-			+ Repeat("tap Afrobot; wait 8; tap ElectricPowerItem(Clone); look GlobalLight; wait 4; tap Babybot; wait 8; tap Ballbot; wait 8; ", 30) + "look Lightning2(Clone)");
+		string output = listen.Run("click play; sec 3; click 8; sec 5; " + placeAll + "wait 37; "
+			+ Repeat(Repeat("tap Afrobot; wait 13; ", 3) + Repeat("tap Babybot; wait 13; ", 3) + "wait 3; tap ElectricPowerItem(Clone); look GlobalLight; ", 10)
+			+ Repeat("tap Afrobot; wait 8; tap Babybot; wait 8; tap Ballbot; wait 8; ", 14) + "look Lightning2(Clone)");
 		Assert.Matches("look GlobalLight .* intensity (0.6|2|3)", output);
 		Assert.Contains("look Lightning2(Clone)", output);
 		Assert.Contains("LevelCompleted\tstring\t21,22,23,24,25,26,27,28", File.ReadAllText(listen.Prefs));

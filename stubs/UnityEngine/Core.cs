@@ -9,7 +9,6 @@ using System.Reflection;
 namespace UnityEngine
 {
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum HideFlags { None }
 
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
@@ -119,8 +118,6 @@ namespace UnityEngine
 			return null;
 		}
 		public Component GetComponent(string type) { Type t = Engine.FindType(type); return t == null ? null : GetComponent(t); }
-		public Component[] GetComponents(Type type) { return Engine.Collect(this, type, false, true); }
-		public T[] GetComponents<T>() where T : Component { return (T[])GetComponents(typeof(T)); }
 		public T GetComponentInChildren<T>() where T : Component { return (T)GetComponentInChildren(typeof(T)); }
 		public Component GetComponentInChildren(Type type) { Component[] all = Engine.Collect(this, type, true, false); return all.Length > 0 ? all[0] : null; }
 		public T[] GetComponentsInChildren<T>() where T : Component { return (T[])Engine.Collect(this, typeof(T), true, false); }
@@ -153,7 +150,6 @@ namespace UnityEngine
 					return go;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { GameObject[] all = FindGameObjectsWithTag(tag); return all.Length > 0 ? all[0] : null; }
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			return Engine.objects.FindAll(go => !go.destroyed && go.activeSelf && go.tag == tag).ToArray();
@@ -183,8 +179,6 @@ namespace UnityEngine
 		public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public Component GetComponent(string type) { return go.GetComponent(type); }
-		public Component[] GetComponents(Type type) { return go.GetComponents(type); }
-		public T[] GetComponents<T>() where T : Component { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return go.GetComponentInChildren<T>(); }
 		public Component GetComponentInChildren(Type type) { return go.GetComponentInChildren(type); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return go.GetComponentsInChildren<T>(); }
@@ -252,16 +246,7 @@ namespace UnityEngine
 		public bool IsInvoking(string methodName) { return Engine.invokes.Exists(p => p.target == (object)this && p.method == methodName); }
 		public bool IsInvoking() { return Engine.invokes.Exists(p => p.target == (object)this); }
 
-		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo m = Engine.FindMethod(GetType(), methodName, value);
-			object r = m.Invoke(this, m.GetParameters().Length == 1 ? new object[] { value } : null);
-			return Engine.StartCoroutine(this, (IEnumerator)r, methodName);
-		}
-		public void StopCoroutine(string methodName) { Engine.routines.RemoveAll(c => c.owner == this && c.method == methodName); }
-		public void StopAllCoroutines() { Engine.routines.RemoveAll(c => c.owner == this); }
+		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}
@@ -272,11 +257,9 @@ namespace UnityEngine
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
-		internal string method;
 		internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal float resumeAt;
 		internal Coroutine waitingFor;

@@ -170,7 +170,7 @@ namespace UnityEngine
 			try
 			{
 				object r = m.Invoke(c, args);
-				if (r is IEnumerator) StartCoroutine((MonoBehaviour)c, (IEnumerator)r, method);
+				if (r is IEnumerator) StartCoroutine((MonoBehaviour)c, (IEnumerator)r);
 			}
 			catch (TargetInvocationException e)
 			{
@@ -268,9 +268,9 @@ namespace UnityEngine
 			}
 		}
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			Coroutine co = new Coroutine { owner = owner, method = method };
+			Coroutine co = new Coroutine { owner = owner };
 			co.stack.Push(routine);
 			routines.Add(co);
 			Resume(co);

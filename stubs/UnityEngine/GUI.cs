@@ -8,7 +8,6 @@ namespace UnityEngine
 {
 	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
 	public class Font : Object { }
 
@@ -41,16 +40,13 @@ namespace UnityEngine
 		public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState(), focused = new GUIStyleState();
 		public Font font;
 		public int fontSize;
-		public FontStyle fontStyle;
 		public bool wordWrap;
 		public TextAnchor alignment;
-		public float fixedWidth, fixedHeight;
 		public GUIStyle() { }
 		public GUIStyle(GUIStyle other)
 		{
 			name = other.name; normal = other.normal; hover = other.hover; active = other.active; focused = other.focused;
-			font = other.font; fontSize = other.fontSize; fontStyle = other.fontStyle; wordWrap = other.wordWrap; alignment = other.alignment;
-			fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight;
+			font = other.font; fontSize = other.fontSize; wordWrap = other.wordWrap; alignment = other.alignment;
 			padding = new RectOffset { left = other.padding.left, right = other.padding.right, top = other.padding.top, bottom = other.padding.bottom };
 			margin = new RectOffset { left = other.margin.left, right = other.margin.right, top = other.margin.top, bottom = other.margin.bottom };
 		}
@@ -63,7 +59,6 @@ namespace UnityEngine
 			if (content.image != null && string.IsNullOrEmpty(content.text)) return new Vector2(content.image.width, content.image.height);
 			return new Vector2(content.text.Length * size * 0.5f, size * 1.2f);
 		}
-		public float CalcHeight(GUIContent content, float width) { return CalcSize(content).y; }
 	}
 
 	public class GUISkin : Object
@@ -102,7 +97,6 @@ namespace UnityEngine
 		public static GUISkin skin { get; set; } = defaultSkin;
 		public static Color color { get; set; } = Color.white;
 		public static Color contentColor { get; set; } = Color.white;
-		public static Color backgroundColor { get; set; } = Color.white;
 		public static bool enabled { get; set; } = true;
 		public static int depth { get; set; }
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
@@ -111,7 +105,7 @@ namespace UnityEngine
 		internal static void EndFrame() { lastFrame = current; }
 		internal static void ResetState()
 		{
-			skin = defaultSkin; color = contentColor = backgroundColor = Color.white; enabled = true; depth = 0;
+			skin = defaultSkin; color = contentColor = Color.white; enabled = true; depth = 0;
 			matrix = Matrix4x4.identity; groups.Clear();
 		}
 

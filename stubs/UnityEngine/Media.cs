@@ -98,8 +98,6 @@ namespace UnityEngine
 		}
 		public void Stop() { foreach (AnimationState s in states) Halt(s); }
 		public void Stop(string name) { AnimationState s = this[name]; if (s != null) Halt(s); }
-		public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0; }
-		public void Sample() { }
 
 		static void Halt(AnimationState s) { s.enabled = false; s.time = 0; s.fadeTarget = -1; }
 		static void Fade(AnimationState s, float target, float length)
@@ -139,8 +137,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length = 1f;
-		public int frequency = 44100;
-		public int samples { get { return (int)(length * frequency); } }
 	}
 
 	public static class AudioListener
@@ -169,7 +165,6 @@ namespace UnityEngine
 		}
 		public void Pause() { if (playing) paused = true; }
 		public void Stop() { playing = false; paused = false; time = 0; delay = 0; }
-		public void PlayOneShot(AudioClip c) { }
 
 		internal override void Enabled() { if (playOnAwake && clip != null && !playing) Play(); }
 
@@ -204,13 +199,13 @@ namespace UnityEngine
 		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 		public Shader shader;
 		public Texture mainTexture;
-		public Vector2 mainTextureOffset = Vector2.zero, mainTextureScale = Vector2.one;
+		public Vector2 mainTextureOffset = Vector2.zero;
 
 		public Material() { }
 		public Material(Material source)
 		{
 			name = source.name; shader = source.shader; mainTexture = source.mainTexture;
-			mainTextureOffset = source.mainTextureOffset; mainTextureScale = source.mainTextureScale;
+			mainTextureOffset = source.mainTextureOffset;
 			colors = new Dictionary<string, Color>(source.colors); floats = new Dictionary<string, float>(source.floats);
 		}
 		public Material(Shader shader) { this.shader = shader; }
@@ -218,8 +213,6 @@ namespace UnityEngine
 		public void SetColor(string property, Color value) { colors[property] = value; }
 		public Color GetColor(string property) { Color c; return colors.TryGetValue(property, out c) ? c : Color.white; }
 		public void SetFloat(string property, float value) { floats[property] = value; }
-		public float GetFloat(string property) { float f; return floats.TryGetValue(property, out f) ? f : 0; }
-		public bool HasProperty(string property) { return colors.ContainsKey(property) || floats.ContainsKey(property); }
 	}
 
 	public class Renderer : Component
@@ -231,7 +224,6 @@ namespace UnityEngine
 		bool instanced;
 
 		public Material sharedMaterial { get { return shared.Length > 0 ? shared[0] : null; } set { shared = new Material[] { value }; instanced = false; } }
-		public Material[] sharedMaterials { get { return shared; } set { shared = value; instanced = false; } }
 		// The first access makes the renderer's own copies, as Unity does.
 		public Material material { get { return materials.Length > 0 ? materials[0] : null; } set { shared = new Material[] { value }; instanced = true; } }
 		public Material[] materials
@@ -256,7 +248,6 @@ namespace UnityEngine
 	}
 	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer { }
-	public class LineRenderer : Renderer { }
 
 	public class ParticleEmitter : Component
 	{
@@ -264,20 +255,12 @@ namespace UnityEngine
 		public bool enabled { get { return isEnabled; } set { isEnabled = value; } }
 		internal override bool IsEnabled { get { return isEnabled; } }
 		public bool emit;
-		public float minEmission = 10, maxEmission = 10, minEnergy = 1, maxEnergy = 1;
-		internal int emitted;
-		public int particleCount { get { return emitted; } }
-		public void Emit() { emitted += (int)Random.Range(minEmission, maxEmission + 1); }
-		public void Emit(int count) { emitted += count; }
-		public void ClearParticles() { emitted = 0; }
-		internal override void Tick(float dt, float unscaledDt) { if (emit) emitted += Mathf.Max(1, (int)(Random.Range(minEmission, maxEmission) * dt)); }
 	}
 
 	public enum LightType { Spot, Directional, Point }
 	public class Light : Behaviour
 	{
-		public float intensity = 1f, range = 10f;
-		public Color color = Color.white;
+		public float intensity = 1f;
 		public LightType type = LightType.Point;
 	}
 }

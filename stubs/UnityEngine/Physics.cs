@@ -10,10 +10,7 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
-		public bool orthographic;
-		public Color backgroundColor = Color.black;
-		public int cullingMask = -1;
+		public float fieldOfView = 60f;
 
 		public static Camera main
 		{
@@ -38,23 +35,16 @@ namespace UnityEngine
 		}
 		public Ray ScreenPointToRay(Vector3 p)
 		{
-			if (orthographic) return new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, 0)), transform.forward);
 			return new Ray(transform.position, transform.rotation * ViewDirection(p.x, p.y));
 		}
 		public Vector3 ScreenToWorldPoint(Vector3 p)
 		{
-			if (orthographic)
-			{
-				float h = orthographicSize;
-				Vector3 local = new Vector3((p.x / Screen.width * 2 - 1) * h * aspect, (p.y / Screen.height * 2 - 1) * h, p.z);
-				return transform.position + transform.rotation * local;
-			}
 			return transform.position + transform.rotation * (ViewDirection(p.x, p.y) * p.z);
 		}
 		public Vector3 WorldToScreenPoint(Vector3 w)
 		{
 			Vector3 local = transform.rotation.inverse * (w - transform.position);
-			float tan = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * local.z;
+			float tan = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * local.z;
 			return new Vector3((local.x / (tan * aspect) + 1) * 0.5f * Screen.width, (local.y / tan + 1) * 0.5f * Screen.height, local.z);
 		}
 	}
@@ -119,13 +109,6 @@ namespace UnityEngine
 	{
 		public Vector3 center = Vector3.zero, size = Vector3.one;
 		internal override Bounds LocalBounds { get { return new Bounds(center, size); } }
-	}
-
-	public class SphereCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-		internal override Bounds LocalBounds { get { return new Bounds(center, Vector3.one * radius * 2); } }
 	}
 
 	public class Rigidbody : Component

@@ -149,8 +149,8 @@ namespace UnityEngine
 		public Vector2 position { get; private set; }
 		public Vector2 deltaPosition { get; private set; }
 		public TouchPhase phase { get; private set; }
-		public float deltaTime { get { return Time.deltaTime; } }
-		public int tapCount { get { return 1; } }
+		// Real time since the last frame's report of this finger.
+		public float deltaTime { get { return Engine.FrameTime; } }
 	}
 
 	public static class Input
