@@ -1,6 +1,6 @@
 using System.IO;
-using System.Text;
 using Xunit;
+using static Game;
 
 /// <summary>
 /// Boss levels, failure and skipping, played from the title screen. Tile 12 (scene 32) is a turris boss
@@ -11,32 +11,16 @@ public class BossTests
 	private const string toTile12 = "click play; sec 3; drag 800,300 100,300; sec 2; click 12; sec 8; click play; sec 6; ";
 	private const string toTile19 = "click play; sec 3; drag 800,300 100,300; sec 2; drag 800,300 100,300; sec 2; click 19; sec 8; click play; sec 6; ";
 
-	private static Game WithSave(params string[] lines)
-	{
-		Game game = new Game();
-		File.WriteAllLines(game.Prefs, lines);
-		return game;
-	}
-
 	private static string Taps(string robot, int count)
 	{
-		StringBuilder taps = new StringBuilder();
-		for (int i = 0; i < count; i++) taps.Append("tap " + robot + "; wait 7; ");
-		return taps.ToString();
-	}
-
-	private static string Repeat(string commands, int count)
-	{
-		StringBuilder all = new StringBuilder();
-		for (int i = 0; i < count; i++) all.Append(commands);
-		return all.ToString();
+		return Repeat("tap " + robot + "; wait 7; ", count);
 	}
 
 	[Fact]
 	public void TurrisTakesARobotOverIsTossedDiesFromTheNotesAndTheLevelCompletes()
 	{
 		// The level was skipped before: completing it for real gives the skip back.
-		Game game = WithSave("LevelCompleted\tstring\t31,32", "LevelSkippedTap\tstring\t32", "levelskips\tint\t1");
+		Game game = new Game("LevelCompleted\tstring\t31,32", "LevelSkippedTap\tstring\t32", "levelskips\tint\t1");
 		// Ballbot tapped to its goal makes half the slots proper: the turris walks to it, takes it over and shoots.
 		string output = game.Run(toTile12 + Taps("Ballbot", 14) + "sec 5; print; "
 			// Grabbed and tossed up, it lands on its floor; the notes of the taken-over robot fly at it.
@@ -54,7 +38,7 @@ public class BossTests
 	[Fact]
 	public void ItemsThrownAtTheTurrisKillItAndTheLevelCompletes()
 	{
-		Game game = WithSave("LevelCompleted\tstring\t38");
+		Game game = new Game("LevelCompleted\tstring\t38");
 		// The robots drum their goals; each finished item that stops the belt at its end is flung up past
 		// the turris' side. The belt goes on after each pick-up, so the turris takes the 14 hits it needs.
 		string throws = Repeat("drag 885,396 838,168; sec 3; ", 14);
@@ -69,7 +53,7 @@ public class BossTests
 	[Fact]
 	public void ABrokenRobotWithoutBackupEndsTheLevelAndASkipIsCountedInTheSave()
 	{
-		Game game = WithSave("LevelCompleted\tstring\t31");
+		Game game = new Game("LevelCompleted\tstring\t31");
 		string fail = toTile12 + Taps("Ballbot", 14) + "sec 45; print; ";
 		string first = game.Run(fail + "click SkipButton; sec 8; click play; sec 6; print");
 		Assert.Contains("production_failed", first);
@@ -85,11 +69,11 @@ public class BossTests
 	public void SkipsStopAtThreeAndSkippingACompletedLevelCostsNone()
 	{
 		string failAndSkip = toTile12 + Taps("Ballbot", 14) + "sec 45; print; click SkipButton; sec 8; print";
-		Game used = WithSave("LevelCompleted\tstring\t31", "levelskips\tint\t3");
+		Game used = new Game("LevelCompleted\tstring\t31", "levelskips\tint\t3");
 		string output = used.Run(failAndSkip);
 		Assert.Contains("\"0 skips left\"", output);
 		Assert.DoesNotContain("CutScene7", output);
-		Game completed = WithSave("LevelCompleted\tstring\t31,32", "levelskips\tint\t2");
+		Game completed = new Game("LevelCompleted\tstring\t31,32", "levelskips\tint\t2");
 		output = completed.Run(failAndSkip);
 		Assert.Contains("\"1 skip left\"", output);
 		Assert.Contains("CutScene7", output);
@@ -99,7 +83,7 @@ public class BossTests
 	[Fact]
 	public void ABackupRobotTakesOverAndTheLevelGoesOn()
 	{
-		Game game = WithSave("LevelCompleted\tstring\t31");
+		Game game = new Game("LevelCompleted\tstring\t31");
 		// Afrobot, the robot touched last, is taken over and shot to pieces; AfrobotBackup stands in.
 		string output = game.Run(toTile12 + Taps("Afrobot", 26) + "sec 10; print; sec 40; print");
 		string[] screens = output.Split("scene 32");

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 
 /// <summary>
 /// Runs the start program (example/) as a player would: typed commands on standard input, the printed
@@ -9,6 +10,24 @@ using System.IO;
 public sealed class Game
 {
 	public readonly string Prefs = Path.Combine(Path.GetTempPath(), "robofonics-test-" + Guid.NewGuid().ToString("N") + ".txt");
+
+	/// <summary>A run whose saved data starts as the given lines (none: no saved data).</summary>
+	public Game(params string[] savedData)
+	{
+		if (savedData.Length > 0) File.WriteAllLines(Prefs, savedData);
+	}
+
+	/// <summary>The printed screens of a run, each starting with its "N Name" scene line.</summary>
+	public static string[] Screens(string output)
+	{
+		return ("\n" + output).Split("\nscene ").Skip(1).ToArray();
+	}
+
+	/// <summary>The commands typed the given number of times over.</summary>
+	public static string Repeat(string commands, int count)
+	{
+		return string.Concat(Enumerable.Repeat(commands, count));
+	}
 
 	public string Run(string commands, params string[] options)
 	{

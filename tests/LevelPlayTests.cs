@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Xunit;
+using static Game;
 
 /// <summary>
 /// Level selection, the loading screen, playing a level, the level-done and pause menus, saved
@@ -11,12 +12,6 @@ public class LevelPlayTests
 {
 	private const string toLevel1 = "click play; sec 3; click 1; sec 6; click play; sec 6; click play; sec 4; ";
 
-	/// <summary>The screens the run printed, each starting with its scene line.</summary>
-	private static string[] Screens(string output)
-	{
-		return output.Split(new[] { "scene " }, StringSplitOptions.RemoveEmptyEntries).Skip(output.StartsWith("scene ") ? 0 : 1).ToArray();
-	}
-
 	private static int Count(string screen, string text)
 	{
 		return screen.Split(new[] { text }, StringSplitOptions.None).Length - 1;
@@ -24,7 +19,7 @@ public class LevelPlayTests
 
 	private static string Taps(string robot, int count, int wait)
 	{
-		return string.Concat(Enumerable.Repeat("tap " + robot + "; wait " + wait + "; ", count));
+		return Repeat("tap " + robot + "; wait " + wait + "; ", count);
 	}
 
 	[Fact]
@@ -63,8 +58,7 @@ public class LevelPlayTests
 	[Fact]
 	public void LevelSelection_OpensATileOnlyAfterTheOneBefore_PerRow_BrowsesPages_AndGoesBack()
 	{
-		Game game = new Game();
-		File.WriteAllText(game.Prefs, "LevelCompleted\tstring\t21,23,28\nLevelCompletedTap\tstring\t22\ns21\tint\t2\ns22tap\tint\t1\n");
+		Game game = new Game("LevelCompleted\tstring\t21,23,28", "LevelCompletedTap\tstring\t22", "s21\tint\t2", "s22tap\tint\t1");
 		string[] screens = Screens(game.Run("click play; sec 3; print; drag 800,300 200,300; sec 2; print; "
 			+ "click changeGameModeIcon; sec 3; print; click toMainMenuIcon; sec 1; print"));
 		// Row 1, page 1: tiles 1, 2 and 4 open (1 and 3 done), tile 3 locked; tile 1's two stars.
@@ -100,8 +94,7 @@ public class LevelPlayTests
 	[Fact]
 	public void LevelDone_KeepsTheBestStars_AndRecordsTheLevel()
 	{
-		Game game = new Game();
-		File.WriteAllText(game.Prefs, "s21\tint\t3\n");
+		Game game = new Game("s21\tint\t3");
 		// Started on the level itself the robots change mood on a tap; done after a minute, for 2 stars.
 		string[] screens = Screens(game.Run("sec 60; drag Afrobot Slot3; drag Babybot Slot2; drag Ballbot Slot1; "
 			+ "tap Afrobot; tap Babybot; tap Ballbot; sec 12; print", "--scene", "21"));
@@ -135,8 +128,7 @@ public class LevelPlayTests
 	[Fact]
 	public void LevelEditor_PutsTheRobotsPlacedByHandIntoTheirSlots()
 	{
-		Game game = new Game();
-		File.WriteAllText(game.Prefs, "LevelCompleted\tstring\t" + string.Join(",", Enumerable.Range(21, 18)) + "\n");
+		Game game = new Game("LevelCompleted\tstring\t" + string.Join(",", Enumerable.Range(21, 18)));
 		// Tile 19 is a throwing boss level; a tap on a robot in a slot shows its tap progress bar.
 		string[] screens = Screens(game.Run("click play; sec 3; drag 800,300 200,300; sec 2; drag 800,300 200,300; sec 2; "
 			+ "click 19; sec 8; click play; sec 6; print; tap Babybot; wait 2; print"));

@@ -1,7 +1,7 @@
 using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game;
 
 /// <summary>
 /// The play modes of the level-selection rows (listen: tap to the beat; msuc: sleep and wake), crazy and
@@ -12,18 +12,8 @@ public class ModeTests
 	private const string titleToTile1 = "click play; sec 3; click 1; sec 6; click play; sec 6; click play; sec 4; ";
 	private const string placeAll = "drag Afrobot Slot3; drag Babybot Slot2; drag Ballbot Slot1; sec 2; ";
 
-	private static string Repeat(string commands, int times)
-	{
-		return string.Concat(Enumerable.Repeat(commands, times));
-	}
-
 	/// <summary>Saved data with the first seven levels done in both rows, so tiles 2..8 are open.</summary>
-	private static Game Unlocked()
-	{
-		Game game = new Game();
-		File.WriteAllText(game.Prefs, "LevelCompleted\tstring\t21,22,23,24,25,26,27\nLevelCompletedTap\tstring\t21,22,23,24,25,26,27\n");
-		return game;
-	}
+	private static readonly string[] unlocked = { "LevelCompleted\tstring\t21,22,23,24,25,26,27", "LevelCompletedTap\tstring\t21,22,23,24,25,26,27" };
 
 	[Fact]
 	public void ListenRowCountsTapsOnTheBeatToLevelDone()
@@ -65,7 +55,7 @@ public class ModeTests
 	[Fact]
 	public void IncompatibleNeighboursFearAndQuickTapsDriveARobotCrazy()
 	{
-		string output = Unlocked().Run("click play; sec 3; click 2; sec 5; drag Afrobot Slot2; drag Ballbot Slot1; sec 2; print; "
+		string output = new Game(unlocked).Run("click play; sec 3; click 2; sec 5; drag Afrobot Slot2; drag Ballbot Slot1; sec 2; print; "
 			+ "drag Afrobot Slot3; sec 2; print; " + Repeat("tap Afrobot; wait 3; ", 8) + "print");
 		string[] prints = output.Split("scene 22 ");
 		Assert.Contains("These robots don't get along", prints[1]);
@@ -79,7 +69,7 @@ public class ModeTests
 		// Listen row, tile 8: after enough proper hits an electric item shows at the last tapped robot's slot. Taps on
 		// the step between its beats ("o-", "-o") are good hits that never reach the robot's goal, so after the 30th
 		// each may spawn the item; then the rest play on to the goal.
-		Game listen = Unlocked();
+		Game listen = new Game(unlocked);
 		string output = listen.Run("click play; sec 3; click 8; sec 5; " + placeAll + "wait 37; "
 			+ Repeat(Repeat("tap Afrobot; wait 13; ", 3) + Repeat("tap Babybot; wait 13; ", 3) + "wait 3; tap ElectricPowerItem(Clone); look GlobalLight; ", 10)
 			+ Repeat("tap Afrobot; wait 8; tap Babybot; wait 8; tap Ballbot; wait 8; ", 14) + "look Lightning2(Clone)");
@@ -88,7 +78,7 @@ public class ModeTests
 		Assert.Contains("LevelCompleted\tstring\t21,22,23,24,25,26,27,28", File.ReadAllText(listen.Prefs));
 
 		// Started on its own the level plays the mood puzzle: the belt's electric item breaks the robot it reaches.
-		string puzzle = Unlocked().Run("sec 5; " + placeAll + Repeat("tap 411,396; look GlobalLight; wait 6; ", 60) + "look Wrench(Clone)", "--scene", "28");
+		string puzzle = new Game(unlocked).Run("sec 5; " + placeAll + Repeat("tap 411,396; look GlobalLight; wait 6; ", 60) + "look Wrench(Clone)", "--scene", "28");
 		Assert.Matches("look GlobalLight .* intensity (0.6|2|3)", puzzle);
 		Assert.Contains("look Wrench(Clone) at (-1.0,", puzzle);
 	}

@@ -1,7 +1,7 @@
-using System;
 using System.IO;
 using System.Linq;
 using Xunit;
+using static Game;
 
 /// <summary>
 /// Phones: touch play with the TimePlugin's clock, Android's back key and the exit dialog, the Xperia
@@ -12,12 +12,6 @@ public class PhoneTests
 	private static readonly string[] android = { "--platform", "android" };
 	private static readonly string[] xperiaOpen = { "--platform", "android", "--device", "R800i", "--slide", "open" };
 
-	/// <summary>The screens the run printed, each starting with its scene line.</summary>
-	private static string[] Screens(string output)
-	{
-		return output.Split(new[] { "scene " }, StringSplitOptions.RemoveEmptyEntries).Skip(output.StartsWith("scene ") ? 0 : 1).ToArray();
-	}
-
 	private static string[] With(string[] options, params string[] more)
 	{
 		return options.Concat(more).ToArray();
@@ -26,7 +20,7 @@ public class PhoneTests
 	/// <summary>Keypad: a robot taken from the menu is carried right over some slots, dropped and tapped.</summary>
 	private static string Place(int rightSteps)
 	{
-		return "hold Space; " + string.Concat(Enumerable.Repeat("key RightArrow; ", rightSteps)) + "wait 2; release Space; key JoystickButton1; ";
+		return "hold Space; " + Repeat("key RightArrow; ", rightSteps) + "wait 2; release Space; key JoystickButton1; ";
 	}
 
 	[Fact]
@@ -87,8 +81,7 @@ public class PhoneTests
 	[Fact]
 	public void XperiaPlay_TitleKeypad_ExitDialogByKeys_AndWithTheSlideClosedNoHighlightNorKeys()
 	{
-		Game game = new Game();
-		File.WriteAllText(game.Prefs, "eulaAccepted\tint\t1\n");
+		Game game = new Game("eulaAccepted\tint\t1");
 		string[] screens = Screens(game.Run("print; key Escape; wait 1; key JoystickButton3; wait 1; print; "
 			+ "key Escape; wait 1; key RightArrow; wait 1; print; key JoystickButton0; print", xperiaOpen));
 		Assert.Equal(3, screens.Length);

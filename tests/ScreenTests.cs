@@ -1,7 +1,7 @@
-using System;
 using System.IO;
 using System.Linq;
 using Xunit;
+using static Game;
 
 /// <summary>
 /// The screens around the levels: title, cut scenes, help hints, settings, credits and the finale,
@@ -9,19 +9,6 @@ using Xunit;
 /// </summary>
 public class ScreenTests
 {
-	/// <summary>The printed screens of a run, each starting with its "scene N Name" line.</summary>
-	private static string[] Screens(string output)
-	{
-		return ("\n" + output).Split("\nscene ").Skip(1).ToArray();
-	}
-
-	private static Game WithProgress(string prefs)
-	{
-		Game game = new Game();
-		File.WriteAllText(game.Prefs, prefs.Replace("; ", "\n") + "\n");
-		return game;
-	}
-
 	[Fact]
 	public void TitleLeadsToEachScreenAndBack()
 	{
@@ -92,20 +79,20 @@ public class ScreenTests
 	[Fact]
 	public void RobotHintsShowForCrazyLoneAndAttackedRobots()
 	{
-		string slow = string.Concat(Enumerable.Repeat("tap Babybot; sec 0.5; ", 8));
-		string quick = string.Concat(Enumerable.Repeat("tap Babybot; ", 8));
-		string crazy = WithProgress("LevelCompleted\tstring\t21").Run("click play; sec 3; click 2; sec 6; drag Babybot Slot1; sec 1; " + slow + "print; " + quick + "wait 3; print");
+		string slow = Repeat("tap Babybot; sec 0.5; ", 8);
+		string quick = Repeat("tap Babybot; ", 8);
+		string crazy = new Game("LevelCompleted\tstring\t21").Run("click play; sec 3; click 2; sec 6; drag Babybot Slot1; sec 1; " + slow + "print; " + quick + "wait 3; print");
 		string[] screens = Screens(crazy);
 		Assert.DoesNotContain("crazy", screens[0]);
 		Assert.Contains("Label \"Too many taps drove this robot crazy: drag it to the menu to calm it\"", screens[1]);
 
-		string attacked = WithProgress("LevelCompleted\tstring\t21").Run("click play; sec 3; click 2; sec 6; drag Afrobot Slot3; drag Ballbot Slot1; sec 1; print; drag Ballbot Slot2; sec 1; print");
+		string attacked = new Game("LevelCompleted\tstring\t21").Run("click play; sec 3; click 2; sec 6; drag Afrobot Slot3; drag Ballbot Slot1; sec 1; print; drag Ballbot Slot2; sec 1; print");
 		screens = Screens(attacked);
 		Assert.DoesNotContain("get along", screens[0]);
 		Assert.Contains("Label \"These robots don't get along: move them apart\"", screens[1]);
 
 		// On level 3 the Babybot is afraid alone until the Afrobot stands beside it.
-		string lone = WithProgress("LevelCompleted\tstring\t21,22").Run("click play; sec 3; click 3; sec 6; drag Babybot Slot1; sec 1; print; drag Afrobot Slot2; sec 1; print");
+		string lone = new Game("LevelCompleted\tstring\t21,22").Run("click play; sec 3; click 3; sec 6; drag Babybot Slot1; sec 1; print; drag Afrobot Slot2; sec 1; print");
 		screens = Screens(lone);
 		Assert.StartsWith("23 ", screens[0]);
 		Assert.Contains("Label \"This robot is afraid alone: put a friend next to it\"", screens[0]);
@@ -115,9 +102,9 @@ public class ScreenTests
 	[Fact]
 	public void ClearingSavedDataEmptiesTheProgressOnlyAfterYes()
 	{
-		string progress = "LevelCompleted\tstring\t21,22; s21\tint\t3";
+		string[] progress = { "LevelCompleted\tstring\t21,22", "s21\tint\t3" };
 		string commands = "click settingsIcon; wait 2; click clear_saved_data; wait 2; print; click {0}; wait 2; click play; wait 2; click play; sec 3; print";
-		Game kept = WithProgress(progress);
+		Game kept = new Game(progress);
 		string[] screens = Screens(kept.Run(string.Format(commands, "No")));
 		Assert.Contains("Button \"Yes\"", screens[0]);
 		Assert.StartsWith("1 LevelSelectionMenu", screens[1]);
@@ -125,7 +112,7 @@ public class ScreenTests
 		Assert.Equal(5, screens[1].Split("padlockTexture").Length - 1);
 		Assert.Contains("s21\tint\t3", File.ReadAllText(kept.Prefs));
 
-		Game cleared = WithProgress(progress);
+		Game cleared = new Game(progress);
 		screens = Screens(cleared.Run(string.Format(commands, "Yes")));
 		Assert.DoesNotContain("star_full", screens[1]);
 		Assert.Equal(7, screens[1].Split("padlockTexture").Length - 1);
@@ -135,7 +122,7 @@ public class ScreenTests
 	[Fact]
 	public void ClearingSavedDataOnAndroidAsksForTheLicenceAgain()
 	{
-		Game game = WithProgress("eulaAccepted\tint\t1; LevelCompleted\tstring\t21");
+		Game game = new Game("eulaAccepted\tint\t1", "LevelCompleted\tstring\t21");
 		string[] screens = Screens(game.Run("print; click settingsIcon; wait 2; click clear_saved_data; wait 2; click Yes; wait 2; click play; wait 2; print; click Accept; wait 2; print", "--platform", "android"));
 		Assert.DoesNotContain("Accept", screens[0]);
 		Assert.Contains("Button \"Accept\"", screens[1]);
@@ -171,10 +158,15 @@ public class ScreenTests
 	[Fact]
 	public void TheLastLevelLeadsIntoTheEndSongAndTheFinale()
 	{
-		// The last level, left alone, fails; its skip goes on as its next would, into the end song.
-		string[] screens = Screens(new Game().Run("sec 40; print; click SkipButton; sec 6; print; sec 15; print; click play; sec 4; print; sec 20; print", "--scene", "60"));
+		// Level 40, a turris level, is won as tile 12 is in BossTests; its robots need 60 proper taps each.
+		Game game = new Game("LevelCompleted\tstring\t" + string.Join(",", Enumerable.Range(21, 39)));
+		string win = "click play; sec 3; " + Repeat("drag 800,300 100,300; sec 2; ", 4) + "click 40; sec 8; " + Repeat("tap Ballbot; wait 7; ", 62)
+			+ "sec 5; drag 451,332 451,250; sec 3; " + Repeat("tap Ballbot; wait 7; ", 32) + "sec 4; click InvisibleButton; sec 2; "
+			+ Repeat("tap Afrobot; wait 7; ", 90) + Repeat("tap Babybot; wait 7; ", 90) + "sec 10; print; ";
+		// Its next (the level-done menu's freestyle button) fades into the end song instead of a next level.
+		string[] screens = Screens(game.Run(win + "click FreestyleButton; sec 6; print; sec 15; print; click play; sec 4; print; sec 20; print"));
 		Assert.StartsWith("60 Level40_Song40", screens[0]);
-		Assert.Contains("Button SkipButton", screens[0]);
+		Assert.Contains("production_complete", screens[0]);
 		Assert.Contains("Texture black (0,0 960x640)", screens[1]);
 		Assert.DoesNotContain("Texture black (0,0 960x640)", screens[2]);
 		Assert.Contains("Texture play", screens[2]);
