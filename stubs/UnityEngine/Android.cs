@@ -1,12 +1,11 @@
 // Stand-in for Unity's engine (UnityEngine): the bridge to the Android device's Java objects. Unity and the
 // device are not on these machines; the host describes the device through the same calls (Set<T> on a
 // field), and the scripts read it as on the phone. An object or method result is made on first use.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		readonly Dictionary<string, object> members = new Dictionary<string, object>();
 		public T Get<T>(string fieldName)
@@ -18,8 +17,6 @@ namespace UnityEngine
 		public void Set<T>(string fieldName, T value) { members[fieldName] = value; }
 		public T Call<T>(string methodName, params object[] args) { return Get<T>(methodName + "()"); }
 		public T GetStatic<T>(string fieldName) { return Get<T>(fieldName); }
-		public void SetStatic<T>(string fieldName, T value) { Set(fieldName, value); }
-		public void Dispose() { }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject
@@ -31,6 +28,5 @@ namespace UnityEngine
 			if (!classes.TryGetValue(className, out statics)) classes[className] = statics = new AndroidJavaObject();
 		}
 		public new T GetStatic<T>(string fieldName) { return statics.Get<T>(fieldName); }
-		public new void SetStatic<T>(string fieldName, T value) { statics.Set(fieldName, value); }
 	}
 }

@@ -208,23 +208,6 @@ namespace UnityEngine
 			return (Component[])typed;
 		}
 
-		static Dictionary<string, Type> types;
-		internal static Type FindType(string name)
-		{
-			if (types == null)
-			{
-				types = new Dictionary<string, Type>();
-				foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-				{
-					Type[] all;
-					try { all = a.GetTypes(); } catch (ReflectionTypeLoadException e) { all = e.Types; }
-					foreach (Type t in all) if (t != null && typeof(Component).IsAssignableFrom(t)) types[t.Name] = t;
-				}
-			}
-			Type found;
-			return types.TryGetValue(name, out found) ? found : null;
-		}
-
 		internal static void ScheduleDestroy(Object o, float t) { doomed.Add(new KeyValuePair<Object, float>(o, Time.time + t)); }
 
 		internal static void DestroyNow(Object o)

@@ -19,7 +19,6 @@ namespace UnityEngine
 		public GUIContent(string text) { this.text = text ?? ""; }
 		public GUIContent(Texture image) { this.image = image; }
 		public GUIContent(string text, Texture image) { this.text = text ?? ""; this.image = image; }
-		public static GUIContent none { get { return new GUIContent(); } }
 	}
 
 	public class GUIStyleState

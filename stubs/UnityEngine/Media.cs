@@ -9,7 +9,6 @@ namespace UnityEngine
 {
 	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 	public enum AnimationBlendMode { Blend, Additive }
-	public enum PlayMode { StopSameLayer, StopAll = 4 }
 
 	public class AnimationClip : Object
 	{
@@ -62,26 +61,24 @@ namespace UnityEngine
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 
 		public bool Play() { return clip != null && Play(clip.name); }
-		public bool Play(PlayMode mode) { return clip != null && Play(clip.name, mode); }
-		public bool Play(string name) { return Play(name, PlayMode.StopSameLayer); }
-		public bool Play(string name, PlayMode mode)
+		// Stops the other states of the same layer, as Unity's default PlayMode.StopSameLayer.
+		public bool Play(string name)
 		{
 			AnimationState s = this[name];
 			if (s == null) return false;
 			foreach (AnimationState o in states)
-				if (o != s && (mode == PlayMode.StopAll || o.layer == s.layer)) Halt(o);
+				if (o != s && o.layer == s.layer) Halt(o);
 			if (!s.enabled) s.time = 0;
 			s.enabled = true; s.weight = 1; s.fadeTarget = -1;
 			return true;
 		}
 		public void CrossFade(string name) { CrossFade(name, 0.3f); }
-		public void CrossFade(string name, float fadeLength) { CrossFade(name, fadeLength, PlayMode.StopSameLayer); }
-		public void CrossFade(string name, float fadeLength, PlayMode mode)
+		public void CrossFade(string name, float fadeLength)
 		{
 			AnimationState s = this[name];
 			if (s == null) return;
 			foreach (AnimationState o in states)
-				if (o != s && o.enabled && (mode == PlayMode.StopAll || o.layer == s.layer)) Fade(o, 0, fadeLength);
+				if (o != s && o.enabled && o.layer == s.layer) Fade(o, 0, fadeLength);
 			if (!s.enabled) { s.time = 0; s.weight = 0; }
 			s.enabled = true;
 			Fade(s, 1, fadeLength);
@@ -142,7 +139,6 @@ namespace UnityEngine
 	public static class AudioListener
 	{
 		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 
 	// Plays in real time, as Unity's audio does whatever Time.timeScale is.
@@ -170,7 +166,7 @@ namespace UnityEngine
 
 		internal override void Tick(float dt, float unscaledDt)
 		{
-			if (!playing || paused || AudioListener.pause) return;
+			if (!playing || paused) return;
 			float step = unscaledDt * pitch;
 			if (delay > 0) { delay -= unscaledDt; if (delay > 0) return; step = -delay * pitch; delay = 0; }
 			if (clip == null) { playing = false; return; }

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse = 1, VelocityChange = 2 }
 	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
 
 	public class Camera : Behaviour
@@ -117,14 +116,8 @@ namespace UnityEngine
 		public float mass = 1f, drag;
 		public bool useGravity = true, isKinematic;
 		public RigidbodyInterpolation interpolation;
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(Vector3 force, ForceMode mode)
-		{
-			if (mode == ForceMode.Force) velocity += force / mass * Time.fixedDeltaTime;
-			else if (mode == ForceMode.Impulse) velocity += force / mass;
-			else velocity += force;
-		}
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
+		// A force over one physics step of Time.fixedDeltaTime, as Unity's default ForceMode.Force.
+		public void AddForce(Vector3 force) { velocity += force / mass * Time.fixedDeltaTime; }
 	}
 
 	public static class Physics
