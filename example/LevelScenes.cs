@@ -37,6 +37,33 @@ public static class LevelScenes
 		// The tutorial's hints stand first in the scene, so they see a release before the level's own
 		// input handling puts the dragged robot in its slot (Unity leaves the Update order open).
 		GameObject hudObject = tutorial ? new GameObject("HUD") : null;
+		// The slots, left to right, and the robots, standing where the menu shows them. The robots come before
+		// the camera, so their drum effects are set up before the level shows them over the loading screen.
+		Transform[] slots = new Transform[robotNames.Length];
+		for (int s = 0; s < slots.Length; s++)
+		{
+			slots[s] = Slot("Slot" + (s + 1), s - 1).transform;
+		}
+		List<Robot> robots = new List<Robot>();
+		for (int r = 0; r < robotNames.Length; r++)
+		{
+			// On boss levels the robots stand by hand above their slots; LevelEditor puts them in at start.
+			bool placed = turris || throwing;
+			Vector3 position = placed ? slots[winningSlots[r]].position + Vector3.up * 1.2f : new Vector3(-6 + 2 * r, menuY, robotDepth);
+			robots.Add(MakeRobot(robotNames[r], r, position, slots[winningSlots[r]], turris, song));
+		}
+		robots[0].incompatibleRobots.Add(RobotTypes.Ballbot);
+		robots[2].incompatibleRobots.Add(RobotTypes.Afrobot);
+		if (i == 2) robots[1].dependentRobots.Add(RobotTypes.Afrobot);
+		// A hidden backup robot stands by on the turris levels, where robots are shot to pieces.
+		if (turris)
+		{
+			Robot backup = MakeRobot(robotNames[0] + "Backup", 0, new Vector3(-6, menuY, robotDepth), slots[winningSlots[0]], turris, song);
+			backup.backup = true;
+			// The same drum sound asset as the robot it backs up: Robot pairs them by it.
+			backup.percussion = robots[0].percussion;
+		}
+
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0, 1.5f, -10);
@@ -85,32 +112,6 @@ public static class LevelScenes
 			else Prefabs.BeltItem(name, position);
 		}
 
-		// The slots, left to right, and the robots, standing where the menu shows them.
-		Transform[] slots = new Transform[robotNames.Length];
-		for (int s = 0; s < slots.Length; s++)
-		{
-			slots[s] = Slot("Slot" + (s + 1), s - 1).transform;
-		}
-		List<Robot> robots = new List<Robot>();
-		for (int r = 0; r < robotNames.Length; r++)
-		{
-			// On boss levels the robots stand by hand above their slots; LevelEditor puts them in at start.
-			bool placed = turris || throwing;
-			Vector3 position = placed ? slots[winningSlots[r]].position + Vector3.up * 1.2f : new Vector3(-6 + 2 * r, menuY, robotDepth);
-			robots.Add(MakeRobot(robotNames[r], r, position, slots[winningSlots[r]], turris, song));
-		}
-		robots[0].incompatibleRobots.Add(RobotTypes.Ballbot);
-		robots[2].incompatibleRobots.Add(RobotTypes.Afrobot);
-		if (i == 2) robots[1].dependentRobots.Add(RobotTypes.Afrobot);
-		// A hidden backup robot stands by on the turris levels, where robots are shot to pieces.
-		if (turris)
-		{
-			Robot backup = MakeRobot(robotNames[0] + "Backup", 0, new Vector3(-6, menuY, robotDepth), slots[winningSlots[0]], turris, song);
-			backup.backup = true;
-			// The same drum sound asset as the robot it backs up: Robot pairs them by it.
-			backup.percussion = robots[0].percussion;
-		}
-
 		GameObject audio = new GameObject("BackgroundAudio");
 		audio.tag = "BackgroundAudio";
 		AudioSource source = audio.AddComponent<AudioSource>();
@@ -125,6 +126,12 @@ public static class LevelScenes
 			meter.GetComponent<GoalMeter>().failMaterial = Prefabs.Material("goalFail", Color.red);
 			meter.GetComponent<GoalMeter>().successMaterial = Prefabs.Material("goalSuccess", Color.green);
 		}
+		// The frame round the goal meters takes their success percent as a colour.
+		GameObject frame = Prefabs.Body("GoalMeterFrame", new Vector3(-1, 5, 2.1f), Color.gray);
+		frame.tag = "GoalMeter";
+		GoalMeterColourCycle cycle = frame.AddComponent<GoalMeterColourCycle>();
+		cycle.material = frame.renderer.material;
+		cycle.successColor = Color.green;
 
 		// The end product the camera flies to when the level is done, with the robot being built on it.
 		GameObject product = Prefabs.Body("EndProduct", new Vector3(11, 0.5f, 2), Color.gray);
@@ -197,6 +204,14 @@ public static class LevelScenes
 		skin.AddComponent<SkinnedMeshRenderer>().material = Prefabs.Material(name + "Skin", Color.white);
 		skin.transform.position = position;
 		skin.transform.parent = go.transform;
+		// The drum effects: a laser the drumming switches on, a shock wave and a spiral played on each hit.
+		Prefabs.Body(name + "Laser", position, Color.red).AddComponent<EffectLaser>().transform.parent = go.transform;
+		GameObject shockWave = Prefabs.Body(name + "ShockWave", position, Color.white);
+		Prefabs.Clips(shockWave, "shockwave", 0.5f).clip = shockWave.animation.GetClip("shockwave");
+		shockWave.AddComponent<EffectShockWave>().transform.parent = go.transform;
+		GameObject spiral = Prefabs.Body(name + "Spiral", position, Color.blue);
+		Prefabs.Clips(spiral, "spiral", 0.3f).clip = spiral.animation.GetClip("spiral");
+		spiral.AddComponent<EffectSpiral>().transform.parent = go.transform;
 		Animation animation = Prefabs.Clips(go, "idle", 2, "drum", 0.4f, "dance", 2, "broken", 1, "crazy", 1, "mood", 0.5f,
 			"fear", 1, "attackl", 0.8f, "attackr", 0.8f, "dance_" + song, 3);
 		animation.wrapMode = WrapMode.Loop;

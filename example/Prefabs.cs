@@ -77,7 +77,16 @@ public static class Prefabs
 		itemBrokenEffect = Effect("ItemBrokenEffect", ParticleEffectType.ItemBroken);
 		splash = Effect("Splash", ParticleEffectType.ItemBroken);
 		// The electric item rides on a belt item; its larger box takes the touches at that place.
-		electricItem = Engine.MakePrefab(() => { GameObject item = BeltItem("ElectricItem", Vector3.zero); item.GetComponent<BoxCollider>().size = Vector3.one * 1.5f; return item; }).transform;
+		electricItem = Engine.MakePrefab(() =>
+		{
+			GameObject item = BeltItem("ElectricItem", Vector3.zero);
+			item.GetComponent<BoxCollider>().size = Vector3.one * 1.5f;
+			// Its colour pulses between white and electric blue.
+			ElectricEffect pulse = item.AddComponent<ElectricEffect>();
+			pulse.sourceColour = Color.white;
+			pulse.targetColour = new Color(0, 1, 1);
+			return item;
+		}).transform;
 		roboPowerItem = Engine.MakePrefab(() => BeltItem("RoboPowerItem", Vector3.zero)).transform;
 		electricPowerItem = Engine.MakePrefab(() =>
 		{

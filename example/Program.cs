@@ -52,7 +52,8 @@ public static class Program
 		MenuScenes.RegisterResources();
 		Prefabs.RegisterAll();
 		MenuScenes.RegisterScenes();
-		if (scene == 0)
+		// On Android every run begins at the title's licence question until it is accepted there.
+		if (scene == 0 || TitleScreen.EulaPending())
 		{
 			Application.LoadLevel(0);
 		}
@@ -246,6 +247,7 @@ public static class Program
 			Material material = renderer == null ? null : renderer.sharedMaterial;
 			Console.WriteLine("look " + name + " at " + go.transform.position + " scale " + go.transform.localScale
 				+ (material == null ? "" : " material " + material.name + " colour " + material.color)
+				+ (renderer == null || renderer.enabled ? "" : " hidden")
 				+ (go.light == null ? "" : " intensity " + go.light.intensity.ToString("0.##", CultureInfo.InvariantCulture)));
 		}
 	}

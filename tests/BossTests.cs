@@ -78,6 +78,14 @@ public class BossTests
 		Assert.Contains("\"1 skip left\"", output);
 		Assert.Contains("CutScene7", output);
 		Assert.Contains("levelskips\tint\t2", File.ReadAllText(completed.Prefs));
+
+		// The Xperia keypad's Skip (two left from Next) obeys the same count.
+		Game keypad = Accepted("LevelCompleted\tstring\t31", "levelskips\tint\t3");
+		output = keypad.Run("sec 5; " + Taps("Ballbot", 14) + "sec 45; key LeftArrow; key LeftArrow; key JoystickButton0; sec 8; print",
+			"--platform", "android", "--device", "R800i", "--slide", "open", "--scene", "32");
+		Assert.Contains("scene 32 Level12_Song12", output);
+		Assert.Contains("\"0 skips left\"", output);
+		Assert.DoesNotContain("LevelSkipped", File.ReadAllText(keypad.Prefs));
 	}
 
 	[Fact]

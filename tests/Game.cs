@@ -29,6 +29,14 @@ public sealed class Game
 		return string.Concat(Enumerable.Repeat(commands, count));
 	}
 
+	/// <summary>A run on Android whose title screen's licence question was answered with Accept.</summary>
+	public static Game Accepted(params string[] savedData)
+	{
+		Game game = new Game(savedData);
+		game.Run("tap Accept", "--platform", "android");
+		return game;
+	}
+
 	public string Run(string commands, params string[] options)
 	{
 		ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };

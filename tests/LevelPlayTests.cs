@@ -82,13 +82,17 @@ public class LevelPlayTests
 	public void LoadingScreen_ShowsAHint_LoadsTheScene_AndTheLevelClosesIt()
 	{
 		string[] hints = { "Drag a robot from the menu", "Tap a robot to change", "Every robot has a slot", "Fill the goal meters", "Drop a robot on another" };
-		string[] screens = Screens(new Game().Run("print; sec 1; print", "--scene", "22"));
+		string output = new Game().Run("print; look AfrobotLaser; sec 1; print; look AfrobotLaser; sec 4; look AfrobotLaser", "--scene", "22");
+		string[] screens = Screens(output);
 		Assert.StartsWith("22 Level2_Song2", screens[0]);
 		Assert.Contains("Texture loadingBackground", screens[0]);
 		Assert.Contains(hints, hint => screens[0].Contains("Label \"" + hint));
 		Assert.DoesNotContain("PauseButton", screens[0]);
 		Assert.DoesNotContain("loadingBackground", screens[1]);
 		Assert.Contains("Button PauseButton", screens[1]);
+		// The robots' drum effects are on over the loading screen, off when it closes, and on again with the drumming.
+		string[] lasers = output.Split("look AfrobotLaser").Skip(1).Select(look => look.Split('\n')[0]).ToArray();
+		Assert.Equal(new[] { false, true, false }, lasers.Select(look => look.EndsWith(" hidden")));
 	}
 
 	[Fact]
@@ -96,8 +100,12 @@ public class LevelPlayTests
 	{
 		Game game = new Game("s21\tint\t3");
 		// Started on the level itself the robots change mood on a tap; done after a minute, for 2 stars.
-		string[] screens = Screens(game.Run("sec 60; drag Afrobot Slot3; drag Babybot Slot2; drag Ballbot Slot1; "
-			+ "tap Afrobot; tap Babybot; tap Ballbot; sec 12; print", "--scene", "21"));
+		string output = game.Run("sec 60; drag Afrobot Slot3; drag Babybot Slot2; drag Ballbot Slot1; look GoalMeterFrame; "
+			+ "tap Afrobot; sec 1; look GoalMeterFrame; tap Babybot; tap Ballbot; sec 12; print; look GoalMeterFrame", "--scene", "21");
+		string[] screens = Screens(output);
+		// The goal meters' frame turns from grey toward green with the success percent: 0.8, then 1.
+		Assert.Equal(new[] { "0.500, 0.500, 0.500", "0.100, 0.900, 0.100", "0.000, 1.000, 0.000" },
+			output.Split("look GoalMeterFrame").Skip(1).Select(look => look.Split("RGBA(")[1].Substring(0, 19)));
 		Assert.Equal(2, Count(screens[0], "Texture star_full"));
 		Assert.Contains("Label \"1 minute", screens[0]);
 		string prefs = File.ReadAllText(game.Prefs);
@@ -106,7 +114,7 @@ public class LevelPlayTests
 	}
 
 	[Fact]
-	public void PauseMenu_PausesContinuesRestartsGoesToTheMainMenu_AndTogglesHelp()
+	public void PauseMenu_PausesContinuesRestartsGoesToTheMainMenu_TogglesHelp_AndItsNextRecordsTheSolvedLevel()
 	{
 		string[] screens = Screens(new Game().Run("sec 1; drag Afrobot Slot3; wait 2; click PauseButton; wait 1; print; "
 			+ "click ContinueButton; wait 1; print; click PauseButton; wait 1; click RestartButton; sec 2; print; "
@@ -123,6 +131,16 @@ public class LevelPlayTests
 		screens = Screens(new Game().Run("sec 1; click HelpButton; wait 1; print; click HelpButton; wait 1; print", "--scene", "22"));
 		Assert.Contains("\"Drag the robots from the menu into the slots\"", screens[0]);
 		Assert.DoesNotContain("hudtext_bg", screens[1]);
+
+		// Level 3 solved with the pause menu opened at once: its Next records level 3 and goes on.
+		Game solved = new Game();
+		screens = Screens(solved.Run("sec 1; drag Afrobot Slot3; drag Babybot Slot2; drag Ballbot Slot1; tap Afrobot; tap Babybot; "
+			+ "hold Menu; tap Ballbot; release Menu; print; click NextLevelButton; sec 6; print", "--scene", "23"));
+		Assert.Contains("Button NextLevelButton", screens[0]);
+		Assert.StartsWith("8 CutScene4", screens[1]);
+		string prefs = File.ReadAllText(solved.Prefs);
+		Assert.Contains("LevelCompleted\tstring\t23\n", prefs);
+		Assert.Contains("s23\tint\t", prefs);
 	}
 
 	[Fact]

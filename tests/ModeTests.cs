@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 using static Game;
@@ -78,21 +79,26 @@ public class ModeTests
 		Assert.Contains("LevelCompleted\tstring\t21,22,23,24,25,26,27,28", File.ReadAllText(listen.Prefs));
 
 		// Started on its own the level plays the mood puzzle: the belt's electric item breaks the robot it reaches.
-		string puzzle = new Game(unlocked).Run("sec 5; " + placeAll + Repeat("tap 411,396; look GlobalLight; wait 6; ", 60) + "look Wrench(Clone)", "--scene", "28");
+		string puzzle = new Game(unlocked).Run("sec 5; look RoboPowerMeterPanel1; " + placeAll
+			+ Repeat("tap 411,396; look GlobalLight; look ElectricItem; wait 6; ", 60) + "look Wrench(Clone)", "--scene", "28");
+		Assert.Matches("look RoboPowerMeterPanel1 .* material powerEmpty", puzzle);
+		// The electric item's colour pulses.
+		Assert.True(Regex.Matches(puzzle, "look ElectricItem .* colour (.*)").Select(look => look.Groups[1].Value).Distinct().Count() > 2);
 		Assert.Matches("look GlobalLight .* intensity (0.6|2|3)", puzzle);
 		Assert.Contains("look Wrench(Clone) at (-1.0,", puzzle);
 	}
 
 	[Fact]
-	public void HelperPlaysTheWinningPatternsUntilTouchedAgain()
+	public void HelperPlaysTheWinningPatternsForSixteenBeatsOrUntilTouchedAgain()
 	{
 		string blink = "colour RGBA(0.400, 1.000, 0.400";
 		string output = new Game().Run(titleToTile1 + "tap HelperBot; look HelperBot; " + Repeat("look Slot3; wait 5; ", 12) + "print; tap HelperBot; sec 1; look HelperBot; "
-			+ Repeat("look Slot2; wait 5; ", 20) + "drag Afrobot Slot3; " + Repeat("tap Afrobot; wait 3; ", 8) + "print");
+			+ Repeat("look Slot2; wait 5; ", 20) + "tap HelperBot; sec 15; look HelperBot; drag Afrobot Slot3; " + Repeat("tap Afrobot; wait 3; ", 8) + "print");
 		string[] halves = output.Split("scene 21 ");
 		Assert.Contains("look HelperBot at (-4.0, 3.0, 0.8) scale (1.0, 1.0, 1.0) material HelperBot colour RGBA(1.000, 1.000, 1.000", halves[0]);
 		Assert.Contains("look Slot3 at (1.0, 1.2, 0.8) scale (1.0, 1.0, 1.0) material Slot3 " + blink, halves[0]);
-		Assert.Contains("material HelperBot colour RGBA(0.000, 0.000, 1.000", halves[1]);
+		// Touched again, then started once more and left to stop on its own.
+		Assert.Equal(2, halves[1].Split("material HelperBot colour RGBA(0.000, 0.000, 1.000").Length - 1);
 		Assert.DoesNotContain(blink, halves[1]);
 		// On the tutorial level quick taps never drive a robot crazy.
 		Assert.DoesNotContain("crazy", halves[2]);

@@ -26,7 +26,7 @@ public class PhoneTests
 	[Fact]
 	public void Android_Level1IsPlayedByTouchToLevelDone_WithFramesTimedByThePlugin()
 	{
-		Game game = new Game();
+		Game game = Accepted();
 		// The robots drum and the level completes only if the plugin's milliseconds drive the level's timers.
 		string[] screens = Screens(game.Run("sec 4; drag Afrobot Slot3; drag Babybot Slot2; drag Ballbot Slot1; "
 			+ "tap Afrobot; tap Babybot; tap Ballbot; sec 3; print", With(android, "--scene", "21")));
@@ -39,7 +39,7 @@ public class PhoneTests
 	[Fact]
 	public void Android_BackKeyAsksToQuit_NoClosesTheDialogAndItOpensAgain_YesEndsTheProgram()
 	{
-		string[] screens = Screens(new Game().Run("key Escape; wait 1; print; click No; wait 1; print; "
+		string[] screens = Screens(Accepted().Run("key Escape; wait 1; print; click No; wait 1; print; "
 			+ "key Escape; wait 1; print; click Yes; print", With(android, "--scene", "1")));
 		// Yes quits: the print after it never runs.
 		Assert.Equal(3, screens.Length);
@@ -53,7 +53,7 @@ public class PhoneTests
 	[Fact]
 	public void XperiaPlay_KeypadChoosesLevel1_TheLockedTileStaysShut_AndSkipsTheCutScenes()
 	{
-		string[] screens = Screens(new Game().Run("sec 1; print; key RightArrow; key Space; sec 1; print; key LeftArrow; key Space; sec 1; "
+		string[] screens = Screens(Accepted().Run("sec 1; print; key RightArrow; key Space; sec 1; print; key LeftArrow; key Space; sec 1; "
 			+ "key JoystickButton0; sec 0.5; key JoystickButton3; sec 4.5; print", With(xperiaOpen, "--scene", "1")));
 		Assert.Equal(3, screens.Length);
 		// The keypad highlight enlarges the selected tile: first tile 1, then the locked tile 2.
@@ -66,7 +66,7 @@ public class PhoneTests
 	[Fact]
 	public void XperiaPlay_KeypadPlaysLevel1ToItsEnd_HoldingTheButtonSkipsToTheMenu()
 	{
-		Game game = new Game();
+		Game game = Accepted();
 		// Afrobot goes two slots right (Slot3), Babybot one (Slot2), Ballbot stays on the first free one (Slot1).
 		string[] screens = Screens(game.Run("sec 4; " + Place(2) + "key UpArrow; " + Place(1) + "key UpArrow; " + Place(0)
 			+ "sec 2.5; hold JoystickButton0; sec 0.5; print; release JoystickButton0; sec 4; print", With(xperiaOpen, "--scene", "21")));
@@ -81,7 +81,7 @@ public class PhoneTests
 	[Fact]
 	public void XperiaPlay_TitleKeypad_ExitDialogByKeys_AndWithTheSlideClosedNoHighlightNorKeys()
 	{
-		Game game = new Game("eulaAccepted\tint\t1");
+		Game game = Accepted();
 		string[] screens = Screens(game.Run("print; key Escape; wait 1; key JoystickButton3; wait 1; print; "
 			+ "key Escape; wait 1; key RightArrow; wait 1; print; key JoystickButton0; print", xperiaOpen));
 		Assert.Equal(3, screens.Length);

@@ -120,13 +120,15 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void ClearingSavedDataOnAndroidAsksForTheLicenceAgain()
+	public void OnAndroidARunBeginsAtTheLicenceQuestion_AndClearingSavedDataKeepsTheAcceptance()
 	{
-		Game game = new Game("eulaAccepted\tint\t1", "LevelCompleted\tstring\t21");
-		string[] screens = Screens(game.Run("print; click settingsIcon; wait 2; click clear_saved_data; wait 2; click Yes; wait 2; click play; wait 2; print; click Accept; wait 2; print", "--platform", "android"));
+		Game game = new Game("LevelCompleted\tstring\t21");
+		string[] screens = Screens(game.Run("print", "--platform", "android", "--scene", "21"));
+		Assert.StartsWith("0 TitleScreen", screens[0]);
+		Assert.Contains("Button \"Accept\"", screens[0]);
+		screens = Screens(game.Run("click Accept; wait 2; click settingsIcon; wait 2; click clear_saved_data; wait 2; click Yes; wait 2; click play; wait 2; print", "--platform", "android"));
+		Assert.Contains("Texture settingsIcon", screens[0]);
 		Assert.DoesNotContain("Accept", screens[0]);
-		Assert.Contains("Button \"Accept\"", screens[1]);
-		Assert.Contains("Texture settingsIcon", screens[2]);
 		Assert.Equal("eulaAccepted\tint\t1", File.ReadAllText(game.Prefs).Trim());
 	}
 

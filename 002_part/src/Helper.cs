@@ -79,6 +79,10 @@ public class Helper : MonoBehaviour {
 		if (drummingTimer >= drummingLimit)
 		{
 			drummingTimer -= drummingLimit;
+			if (beatsLeft > 0 && --beatsLeft == 0)
+			{
+				StopHelperHandler();
+			}
 		}
 		
 		foreach (KeyValuePair<Transform, Slot> pair in audioPlayers)

@@ -227,7 +227,7 @@ public class LevelDoneMenu : MonoBehaviour
 					{
 						this.RestartButtonPressed();
 					}
-					else
+					else if (LevelSkip.CanSkipLevel())
 					{
 						this.SkipButtonPressed();
 					}

@@ -376,14 +376,13 @@ public class MainMenu : MonoBehaviour
 	
 	private void NextLevelButtonPressed()
 	{
-		// UnPause is sent before the menu flag clears and nextScreen advances, then the next level
-		// is loaded through LevelSelectionMenu.
+		// UnPause is sent before the menu flag clears, then the next level is loaded through
+		// LevelSelectionMenu; nextScreen stays this level's until the loader moves on.
 		SendMessage("UnPause");
 		menuVisible = false;
 		SendMessage("LoadingNewLevelHandler");
-		++LoadingScreen.nextScreen;
 		
-		LevelSelectionMenu.LoadLevel(this.gameObject, LoadingScreen.nextScreen, true);
+		LevelSelectionMenu.LoadLevel(this.gameObject, LoadingScreen.nextScreen + 1, true);
 	}
 	
 	private void MainMenuButtonPressed()

@@ -11,6 +11,11 @@ public class RoboPowerMeter : MonoBehaviour
 
 	private int power;
 
+	void Start()
+	{
+		ShowPower();
+	}
+
 	void IncreasePower()
 	{
 		power = Mathf.Min(power + 1, transform.childCount);

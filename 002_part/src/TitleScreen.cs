@@ -100,11 +100,11 @@ public class TitleScreen : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Has the player confirm the licence again: the title screen asks on Android until it is accepted.
+	/// Stores again the licence acceptance the player already gave, after the saved data is erased.
 	/// </summary>
 	public static void ConfirmEula()
 	{
-		DataStorage.AddInt("eulaAccepted", 0);
+		AcceptEula();
 	}
 
 	private static void AcceptEula()
@@ -117,7 +117,7 @@ public class TitleScreen : MonoBehaviour
 		Application.OpenURL(Robofonics.buyURL);
 	}
 
-	private static bool EulaPending()
+	public static bool EulaPending()
 	{
 		return Application.platform == RuntimePlatform.Android && DataStorage.GetInt("eulaAccepted") == 0;
 	}
