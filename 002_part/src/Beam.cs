@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Beam lights up when an item passes under it and reverts to its own color half a second later.
+/// Beam lights up when an item passes under it and reverts to its own color flashDuration seconds later.
 /// </summary>
 public class Beam : MonoBehaviour
 {
@@ -51,10 +51,10 @@ public class Beam : MonoBehaviour
 	void FlashHandler()
 	{
 		material.color = flashColor;
-		// Cancelling first restarts the half-second timer, so repeated flashes extend the flash
-		// instead of ending early.
+		// Cancelling first restarts the timer, so repeated flashes extend the flash instead of
+		// ending early.
 		CancelInvoke("ResetFlashHandler");
-		Invoke("ResetFlashHandler", 0.5f);
+		Invoke("ResetFlashHandler", flashDuration);
 	}
 
 	void ResetFlashHandler()

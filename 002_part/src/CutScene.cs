@@ -170,6 +170,8 @@ public class CutScene : MonoBehaviour
 			{
 				foreach (Touch touch in Input.touches)
 				{
+					if (touch.phase == TouchPhase.Moved)
+						touchMoved = true;
 					if (touch.phase == TouchPhase.Ended)
 					{
 						if (!touchMoved)
@@ -183,7 +185,7 @@ public class CutScene : MonoBehaviour
 			}
 		}
 
-		if(TitleScreen.isSonyXperia && TitleScreen.isSlideOpen() && !ExitConfirmDialog.visible)
+		if(TitleScreen.isSonyXperia && TitleScreen.isSlideOpen() && !ExitConfirmDialog.visible && alpha < 0.0f)
 		{
 		
 			if (Input.GetKeyUp("joystick button 0"))

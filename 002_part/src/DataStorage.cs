@@ -87,6 +87,11 @@ public abstract class DataStorage
 	/// </param>
 	public static void RemoveCommaListValue(DataTypes type, int val)
 	{
+		if (type == DataTypes.LevelCompleted && GameplayTests.tapModeListen && GameplayTests.msucTap)
+		{
+			type = DataTypes.LevelCompletedTap;
+		}
+		
 		if (PlayerPrefs.HasKey(Enum.GetName(DataTypeOf,type)))
 		{
 			// Entries are matched as text, so "07" would not match 7; removing the last entry

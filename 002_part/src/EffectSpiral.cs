@@ -26,8 +26,8 @@ public class EffectSpiral : MonoBehaviour
 		
 		animation.Play();
 		renderer.enabled = true;
-		// The spiral is visible for 0.3 s per play; a second play before that schedules a second
-		// hide.
+		// The spiral is visible for 0.3 s per play; a second play restarts the hide.
+		CancelInvoke("HideHandler");
 		Invoke("HideHandler", visibleDuration);
 	}
 	

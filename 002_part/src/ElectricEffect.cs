@@ -16,8 +16,7 @@ public class ElectricEffect : MonoBehaviour
 	
 	void Update()
 	{
-		// Scaled deltaTime times timeScale again, so slow motion slows the pulse quadratically.
-		currentAngle += Time.deltaTime * Time.timeScale * speed;
+		currentAngle += Time.deltaTime * speed;
 		if (currentAngle > Mathf.PI * 2.0f)
 		{
 			currentAngle -= Mathf.PI * 2.0f;

@@ -93,11 +93,11 @@ public class ElectricPower : MonoBehaviour
 		// Hit electric by touch if only last spawned item is still active
 		if (lastSpawnedPowerItem != null)
 		{
-			// Acts only while the last spawned item is still active; the item itself is not
-			// deactivated here.
+			// Acts only while the last spawned item is still active.
 			if (lastSpawnedPowerItem.gameObject.active)
 			{
-				// Kill it
+				// Kill it: deactivating gives it back to the pool
+				lastSpawnedPowerItem.gameObject.SetActiveRecursively(false);
 				Camera.main.SendMessage("LightningHandler");
 				Slot matchingSlot = SpecialItemHandler.FindMatchingSlot(lastSpawnedPowerItem) as Slot;
 				if (matchingSlot && (matchingSlot.GetBot() != null))

@@ -404,6 +404,6 @@ public class EnemyTurrisToss : MonoBehaviour {
 		direction = v.normalized * f * forceMultiplier;
 		rigidbody.AddForce(direction);
 		targetRobot = null;
-		CancelInvoke(string.Empty);
+		CancelInvoke();
 	}
 }

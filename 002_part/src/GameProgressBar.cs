@@ -50,6 +50,11 @@ public class GameProgressBar : MonoBehaviour
 			robot = true;
 		}
 		
+		public void Release()
+		{
+			Robot.TapEvent -= new Robot.TapDelegate(ProgressChangedRobot);
+		}
+		
 		private void ProgressChangedEnemy(EnemyTurrisToss turris, float newValue, float maxValue)
 		{	
 			if (maxValue == 0)
@@ -147,6 +152,12 @@ public class GameProgressBar : MonoBehaviour
 			}
 		}
 		progressBars[0].SetRobot();
+	}
+	
+	void OnDestroy()
+	{
+		foreach (ProgressBar bar in progressBars)
+			bar.Release();
 	}
 	
 	public void DrawGUI()

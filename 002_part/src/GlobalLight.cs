@@ -15,7 +15,7 @@ public class GlobalLight : MonoBehaviour {
 	void Update () {
 		if (flashTimer > 0f) {
 			// Flash timer freezes while time scale is 0.
-			flashTimer -= Time.deltaTime * Time.timeScale;
+			flashTimer -= Time.deltaTime;
 			// Each frame during a flash randomly picks a bright value or a dim 0.6, giving a
 			// flicker.
 			if (Random.value < 0.5) {

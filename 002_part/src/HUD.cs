@@ -73,8 +73,8 @@ public class HUD : MonoBehaviour {
 			//all elements have been shown, cycle
 			activeElement = 0;
 			
-			//check if we have to stop after one loop or not
-			if (!loop) {
+			//check if we have to stop after one loop or not (or nothing is left to loop)
+			if (!loop || elements.Count == 0) {
 				//disable HUD
 				enabled = false;	
 			}

@@ -195,7 +195,7 @@ public class ItemMod : ItemBase
     /// </summary>
     private void MoveToLastStageHandler()
     {
-        while (!IsLastStage())
+        while (IsEnabled() && !IsLastStage())
             NextStage();
     }
 

@@ -63,6 +63,8 @@ public class LevelAudio : MonoBehaviour
     {
         Robofonics.SuppressVolume -= AdjustVolume;
         Robofonics.RestoreVolume -= AdjustVolume;
+        foreach (var player in audioPlayers)
+            Destroy(player);
     }
 
     private void AdjustVolume(float newVolume)
@@ -120,9 +122,9 @@ public class LevelAudio : MonoBehaviour
 
                             if (audio.clip != null)
                             {
-                                // The delay is in samples at 44100 Hz; a negative delay would wrap
-                                // when cast to ulong.
-                                ulong samples = (ulong)(44100 * delay);
+                                // The delay is in samples at 44100 Hz; a late beat (negative delay)
+                                // plays at once.
+                                ulong samples = (ulong)(44100 * System.Math.Max(delay, 0));
 
                                 if (gaplessLooping)
                                     samples = 0;

@@ -192,7 +192,14 @@ public class MainMenu : MonoBehaviour
 							MainMenuButtonPressed();
 							break;
 						case 2:
-							RestartButtonPressed();
+							if(!Robofonics.LevelCompleted)
+							{
+								RestartButtonPressed();
+							}
+							else if(LoadingScreen.nextScreen < Application.levelCount - 1)
+							{
+								NextLevelButtonPressed();
+							}
 							break;
 						}
 					}
@@ -484,7 +491,7 @@ public class MainMenu : MonoBehaviour
 	/// </summary>
 	private void OnApplicationPause(bool paused)
 	{
-		if(visible && !menuVisible)
+		if(paused && visible && !menuVisible)
 		{
 			PauseButtonPressed(); 
 		}

@@ -27,6 +27,7 @@ public class MusicalNote : MonoBehaviour
 		Invoke("RemoveHandler", 5f);
 		dishDamage = false;
 		scaleAngle = Mathf.PI / 6.0f;
+		transform.localScale = Vector3.one;
 		
 		parentRobot = null;
 		targetTurris = null;
@@ -88,8 +89,6 @@ public class MusicalNote : MonoBehaviour
 					Quaternion quaternion = transform.localRotation;
 					quaternion *= Quaternion.AngleAxis(Random.Range(0, 360), Vector3.forward);
 					transform.localRotation = quaternion;
-					
-					RemoveHandler();
 				}
 				else
 				{

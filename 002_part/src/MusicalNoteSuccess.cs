@@ -28,10 +28,10 @@ public class MusicalNoteSuccess : MonoBehaviour
 		targetY = transform.parent.collider.bounds.max.y - 0.1f;
 		
 		targetX = 0;
+		targetY = transform.parent.transform.InverseTransformPoint(new Vector3(0f, targetY, 0f)).y;
 		// Horizontal speed scales inversely with the rise distance so the note reaches x 0 as it
 		// reaches the top; a zero distance divides by zero.
 		horizSpeed = 0.42000002f * (0.74f / (targetY - transform.localPosition.y));
-		targetY = transform.parent.transform.InverseTransformPoint(new Vector3(0f, targetY, 0f)).y;
 		
 		Invoke("StopEmbiggenHandler", embiggenDuration);
 		animation.Stop();

@@ -388,9 +388,9 @@ public class Robofonics : MonoBehaviour {
 	public static Robot[] GetRobots() {
 		Robot[] robots = FindObjectsOfType(typeof(Robot)) as Robot[];
 		Array.Sort(robots, delegate(Robot r1, Robot r2) {
-			if(r2.backup)
+			if(r2.backup && !r1.backup)
 				return 1;
-			else if(r1.backup)
+			else if(r1.backup && !r2.backup)
 				return -1;
 			else
 				return String.Compare(r1.name,r2.name,StringComparison.Ordinal);
@@ -498,7 +498,7 @@ public class Robofonics : MonoBehaviour {
 				elapsed = maximumDeltaTime;
 	        prevTimeStamp = currTimeStamp; 	
 		} else {
-	        elapsed = Time.deltaTime * Time.timeScale;
+	        elapsed = Time.deltaTime;
 		}
 		
 		
@@ -509,7 +509,7 @@ public class Robofonics : MonoBehaviour {
 			// then slows, and the +2 keeps it from creeping forever near the target. It is clamped
 			// so it never undershoots.
 			if (!isLoading || Time.timeSinceLevelLoad > loadingScreenDelay) {
-				camera.fieldOfView -= Time.deltaTime * Time.timeScale * (camera.fieldOfView - originalFOV + 2) * 1.2f; 
+				camera.fieldOfView -= Time.deltaTime * (camera.fieldOfView - originalFOV + 2) * 1.2f; 
 				if(camera.fieldOfView < originalFOV)
 					camera.fieldOfView = originalFOV; 
 			}
@@ -970,6 +970,7 @@ public class Robofonics : MonoBehaviour {
 			Material[] prevMaterials = smr.materials;
 			prevMaterials[0] = prevRobotMaterial;
 			smr.materials = prevMaterials;
+			Destroy(pulseMaterial);
 			pulseMaterial = null;
 		}
 	}
@@ -1276,7 +1277,7 @@ public class Robofonics : MonoBehaviour {
 				if (plane.Raycast(ray, out distance))
 				{
 					bool initDrag = false;
-					if ((selection.FingerPosition - position).sqrMagnitude > 0.001f)
+					if (!draggedRobots.Contains(robot) && (selection.FingerPosition - position).sqrMagnitude > 0.001f)
 					{
 						//initial drag
 						initDrag = true;

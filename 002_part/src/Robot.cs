@@ -1066,7 +1066,7 @@ public class Robot : MonoBehaviour
 						if (percussion != null) {
 							info = new SoundInfo() {
 								Clip = percussion,
-								Delay = (ulong) (44100*offset),
+								Delay = (ulong) (44100*Math.Max(offset, 0)),
 								Silent = silent,
 								Offset = timeSkip,
 								Volume = audioVolume,
@@ -1189,11 +1189,11 @@ public class Robot : MonoBehaviour
 		if (ShouldDragBeEnabled(transform))
 		{
 			roboMenu.SendMessage("ToMenuHandler", transform);
+			StopAudioHandler();
 			lastSlot = null;
 			SlotHandler(-1);
 			animation["idle"].speed = 1;
 			StopAnimations();
-			StopAudioHandler();
 			CheckCorrectSlot(true);
 		}
 	}
