@@ -23,11 +23,12 @@ public class BossTests
 		Game game = new Game("LevelCompleted\tstring\t31,32", "LevelSkippedTap\tstring\t32", "levelskips\tint\t1");
 		// Ballbot tapped to its goal makes half the slots proper: the turris walks to it, takes it over and shoots.
 		string output = game.Run(toTile12 + Taps("Ballbot", 14) + "sec 5; print; "
-			// Grabbed and tossed up, it lands on its floor; the notes of the taken-over robot fly at it.
-			+ "drag 451,332 451,250; sec 3; " + Taps("Ballbot", 32) + "sec 4; print; click InvisibleButton; sec 2; "
+			// Grabbed and tossed up, it stops firing and lands on its floor; the notes of the taken-over robot fly at it.
+			+ "drag 451,332 451,250; sec 3; " + Repeat("look EnergyBall(Clone); wait 8; ", 5) + Taps("Ballbot", 32) + "sec 4; print; click InvisibleButton; sec 2; "
 			+ Taps("Afrobot", 30) + Taps("Babybot", 30) + "sec 10; print");
 		string[] screens = output.Split("scene 32");
 		Assert.Contains("enemy_healthbar", screens[1]);
+		Assert.DoesNotContain("look EnergyBall", screens[1]);
 		Assert.Contains("newRobotText", screens[2]);
 		Assert.Contains("production_complete", screens[3]);
 		string save = File.ReadAllText(game.Prefs);
